@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GameFramework.Event;
-using UnityEngine.Networking;
 using UnityGameFramework.Runtime;
 using LitJson;
 
@@ -134,6 +133,8 @@ namespace FenriNex
                     if (adWidth > 0) Width = adWidth;
                     if (adHeight > 0) Height = adHeight;
 
+                    // The fetch left the state at playing; it is reset so this call shows the banner.
+                    stateNow = 0;
                     LoadAndShowBanner();
                 }
             }

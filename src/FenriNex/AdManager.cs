@@ -1,6 +1,5 @@
 using UnityEngine;
 using GameFramework.Event;
-using UnityEngine.Networking;
 using GameFramework;
 
 namespace FenriNex

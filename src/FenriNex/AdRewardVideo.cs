@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using GameFramework.Event;
-using UnityEngine.Networking;
 using UnityGameFramework.Runtime;
 using LitJson;
 

@@ -1,6 +1,5 @@
 using System;
 using GameFramework;
-using GameFramework.Localization;
 using GameFramework.Event;
 using GameFramework.DataTable;
 using UnityEngine;

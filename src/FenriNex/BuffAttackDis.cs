@@ -12,6 +12,15 @@ namespace FenriNex
             this.AddDistance = AddDistance;
         }
 
+        /// <summary>
+        /// 无距离限制(AttackNoDistance)：保持时间内攻击距离不限，使用次数不限
+        /// </summary>
+        public BuffAttackDis(float keepTime) : base(keepTime)
+        {
+            this.BuffType = FightEffectType.AttackDistance;
+            this.AddDistance = float.MaxValue;
+        }
+
         public float AddDistance { get; set; }
 
         public override void OnClose()

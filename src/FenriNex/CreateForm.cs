@@ -1,5 +1,4 @@
 using GameFramework;
-using GameFramework.Localization;
 using GameFramework.Event;
 using GameFramework.DataTable;
 using UnityEngine;

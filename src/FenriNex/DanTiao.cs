@@ -3,7 +3,6 @@ using Spine.Unity;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace FenriNex
@@ -45,7 +44,7 @@ namespace FenriNex
             Player.Instance.StateToIdle();
 
             GameController.Instance.isDanTiao = true;
-            GameCamera.Instance.ZoomIn(0.5f);
+            GameCamera.Instance.ZoomIn(0.5f, 0);
             for (int k = 0; k < 2; k++)
             {
                 foreach (var item in GameController.Instance.enemyList[k])
@@ -198,7 +197,7 @@ namespace FenriNex
             // enemy's branch runs first.
             if (emyInfo.HP <= 0)
             {
-                Player.Instance.PlayEffectAnim("dantiaoWin");
+                Player.Instance.PlayEffectAnim("dantiaoWin", true, Player.Instance.transform.position);
                 EndDanTiao();
                 GameController.Instance.KillAllEnemys();
             }

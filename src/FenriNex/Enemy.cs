@@ -351,10 +351,6 @@ namespace FenriNex
                         this.anim.skeleton.ScaleX *= -1;
                     }
                 }
-                if (isRightPos)
-                    UpdateHpPos(true);
-                else
-                    UpdateHpPos();
                 if (Mathf.Abs(this.transform.position.x - this.playerTransform.position.x) > Globe.DistancePlayerAttack)//碰撞才可以攻击
                 {
                     if (this.moveState_r.activeSelf)
@@ -892,7 +888,7 @@ namespace FenriNex
             var dts = new List<DRAttackEffectAnim>();
             var eftType = isByAttack ? "atk" : "inj";
             attackEftDt.GetDataRows((a) => { return a.EftType == eftType; }, dts);
-            var cfg = Utils.RandAttackEffectAnim(dts);
+            var cfg = Utils.RandAttackEffectAnim(dts, false);
             if (cfg == null)
             {
                 UnityGameFramework.Runtime.Log.Warning($"找不到配置的特效");

@@ -79,7 +79,7 @@ namespace FenriNex
 				Player player = Player.Instance;;
 				// While the player is readying an attack against this projectile, it passes
 				// through without hurting them.
-				if (player.stateNow == (int)Player.State.Attack_Ready &&  player.goAttackReady == this) {
+				if (player.stateNow == Player.STATE_ATTACK_READY &&  player.goAttackReady == this) {
 					return;// 躲避中
 				}
 				if (Utils.IsCollide_ByPosBounds (transform.position, player.gameObject)) {
@@ -107,7 +107,7 @@ namespace FenriNex
 					// Skipping the last enemy hit stops a piercing item from damaging the same
 					// enemy on every frame it overlaps.
 					if (hurtEnemy != LastAttackEmy) {
-						if ( hurtEnemy.stateNow != (int)Boss.BossStatus.死亡 &&
+						if ( hurtEnemy.stateNow != Enemy.STATE_DIE &&
 						     !hurtEnemy.isEnemy_FlyItem &&
 						     Utils.IsCollide_ByPosBounds (transform.position, hurtEnemy.gameObject)
 						   ) 

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using GameFramework.Event;
-using GameFramework.Localization;
 using LitJson;
 using UnityEngine;
-using UGFExtensions.UI;
 using UnityGameFramework.Runtime;
 using Utility = GameFramework.Utility;
 
@@ -114,7 +112,7 @@ namespace FenriNex
             {
                 imgBg = Random.Range(1, 8);//随机背景
                 var emyCfg=GameEntry.DataTable.RandomSurivalEmyGroupCfg();
-                surival_GroupEmyIds = emyCfg.Enemys.String2IntArr();
+                surival_GroupEmyIds = Utils.String2IntArr(emyCfg.Enemys, ',');
             }
             else
             {
@@ -167,7 +165,7 @@ namespace FenriNex
             Player.Instance.StateToStart();
 
 
-            GameEntry.Sound.PlayMusic((int)SoundExtension.MusicId.Game_BG);
+            GameEntry.Sound.PlayMusic((int)MusicId.Game);
             GameEntry.Sound.PlaySound((int)SoundExtension.SoundId.SoundStart);
             if (IsModeLevel)
             {
@@ -278,7 +276,7 @@ namespace FenriNex
                 {
                     NetHandle.SaveGameResult("SaveGameResult", GameLogId, 0);//闯关失败(0)
                     //重来，继续战斗，放弃，返回按钮
-                    GameEntry.UI.OpenUIForm((int)UIFormId.GameFailForm);
+                    GameEntry.UI.OpenUIForm((int)UIFormId.GameLoseForm);
 
                     SaveLocalGameData(false);
                 }
@@ -564,7 +562,7 @@ namespace FenriNex
             for (int i = curIndex - 1; i >= 0; i--)
             {
                 Enemy emp2 = enemyList[index][i];
-                if (emp2.stateNow == Enemy.EnemyState.Die)
+                if (emp2.stateNow == Enemy.STATE_DIE)
                     continue;
                 if (includeFlyitemEmy || !emp2.isEnemy_FlyItem)
                 {
@@ -579,7 +577,7 @@ namespace FenriNex
             for (int i = 0; i < list.Count; i++)
             {
                 var emp = list[i];
-                if (emp.stateNow == Enemy.EnemyState.Die)
+                if (emp.stateNow == Enemy.STATE_DIE)
                     continue;
                 if (includeFlyitemEmy || !emp.isEnemy_FlyItem)
                 {
@@ -675,7 +673,7 @@ namespace FenriNex
                     {
                         awardST = resJson["ModelObject"]["AwardStar"].ToInt();
                     }
-                    GameEntry.UI.OpenUIForm((int)UIFormId.SurvivalSettleForm, string.Format("{0},{1}", scoreKill, awardST));
+                    GameEntry.UI.OpenUIForm((int)UIFormId.SurivalResultForm, string.Format("{0},{1}", scoreKill, awardST));
                 }
             }
 
@@ -696,7 +694,7 @@ namespace FenriNex
 
                 // The endless result screen also opens when the request fails, with zero stars, so
                 // the player always gets a result.
-                GameEntry.UI.OpenUIForm((int)UIFormId.SurvivalSettleForm, string.Format("{0},0", scoreKill));
+                GameEntry.UI.OpenUIForm((int)UIFormId.SurivalResultForm, string.Format("{0},0", scoreKill));
             }
         }
 

@@ -1,13 +1,11 @@
 using DG.Tweening;
 using GameFramework;
 using GameFramework.Event;
-using GameFramework.ObjectPool;
 using GameFramework.Resource;
 using Spine;
 using Spine.Unity;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityGameFramework.Runtime;
 
@@ -95,9 +93,9 @@ namespace FenriNex
             tipsBg.gameObject.SetActive(false);
 
             int lv = SettingUtility.GetLevelFighting();
-            // A fighting level of -1 marks the career mode, which is logged as its own page and
+            // A fighting level of -1 marks the endless mode, which is logged as its own page and
             // has no level label.
-            SetAutoLogPage((lv == -1) ? PageId.GameCareer : PageId.Game);
+            SetAutoLogPage((lv == -1) ? PageId.SurivalGame : PageId.LevelGame);
 
             SettingUtility.SetGuideIndex(1);
 

@@ -1,6 +1,5 @@
 using GameFramework;
 using GameFramework.Event;
-using GameFramework.ObjectPool;
 using GameFramework.Resource;
 using System.Linq;
 using UnityEngine;

@@ -176,5 +176,13 @@ namespace FenriNex
 
         public const string GameKey = "YOUR_GAME_KEY";
 
+        public static class ConstDefine
+        {
+            /// <summary>
+            /// 玩家初始血量
+            /// </summary>
+            public const int InitPlayerHP = 5;
+        }
+
     }
 }

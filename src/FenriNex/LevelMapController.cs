@@ -1,12 +1,8 @@
 using UnityGameFramework.Runtime;
-using UAObjects;
 using UnityEngine;
 using UnityEngine.UI;
 using GameFramework;
 using GameFramework.Event;
-using GameFramework.Localization;
-using UGFExtensions;
-using UGFExtensions.UI;
 namespace FenriNex
 {
     /// <summary>

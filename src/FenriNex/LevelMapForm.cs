@@ -288,7 +288,7 @@ namespace FenriNex
         }
         public void EnterSign()
         {
-            GameEntry.UI.OpenUIForm(UIFormId.SignInForm, this);
+            GameEntry.UI.OpenUIForm(UIFormId.SignForm, this);
         }
 
         public void ChangeMap(int index)

@@ -4,7 +4,6 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGameFramework.Runtime;
-using static DelegateDefine;
 using Spine.Unity;
 using DG.Tweening;
 
@@ -69,7 +68,7 @@ namespace FenriNex
                 // after the name arrives.
                 if (isFirstInstall)
                 {
-                    GameEntry.UI.OpenUIForm(UIFormId.ChangeNameForm, null);
+                    GameEntry.UI.OpenUIForm(UIFormId.CreateForm, null);
                     isFirstInstall = false;
                 }
             }
@@ -146,7 +145,7 @@ namespace FenriNex
         }
         public void EnterNickName()
         {
-            GameEntry.UI.OpenUIForm(UIFormId.ChangeNameForm, this);
+            GameEntry.UI.OpenUIForm(UIFormId.CreateForm, this);
         }
         /// <summary>
         /// 进入开始游戏
@@ -173,7 +172,7 @@ namespace FenriNex
         }
         public void EnterAvatar()
         {
-            GameEntry.UI.OpenUIForm(UIFormId.ChooseForm, this);
+            GameEntry.UI.OpenUIForm(UIFormId.AvatarForm, this);
         }
         public void EnterHead()
         {
@@ -186,7 +185,7 @@ namespace FenriNex
 
         public void EnterSign()
         {
-            GameEntry.UI.OpenUIForm(UIFormId.SignInForm, this);
+            GameEntry.UI.OpenUIForm(UIFormId.SignForm, this);
         }
         public void AddQQ()
         {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.Events;//这个命名空间一定要引入
 
 namespace FenriNex
@@ -27,13 +26,13 @@ namespace FenriNex
         }
         public void EnterYinSiXY()
         {
-            // Both documents use PrivateYSXYForm; the userData here and in EnterYongHuXY selects
+            // Both documents use XieYiForm; the userData here and in EnterYongHuXY selects
             // which one opens.
-            GameEntry.UI.OpenUIForm(UIFormId.PrivateYSXYForm, 1);
+            GameEntry.UI.OpenUIForm(UIFormId.XieYiForm, 1);
         }
         public void EnterYongHuXY()
         {
-            GameEntry.UI.OpenUIForm(UIFormId.PrivateYSXYForm, 2);
+            GameEntry.UI.OpenUIForm(UIFormId.XieYiForm, 2);
         }
     }
 }

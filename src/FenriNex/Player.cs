@@ -968,7 +968,7 @@ namespace FenriNex
             dt.GetDataRows(a => a.EftType == eftType, list);
             if (list.Count > 0)
             {
-                eftCfg = Utils.RandAttackEffectAnim(list);
+                eftCfg = Utils.RandAttackEffectAnim(list, true);
             }
             if (eftCfg == null)
             {

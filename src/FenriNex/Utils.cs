@@ -72,7 +72,7 @@ namespace FenriNex
 		/// <param name="target">The target object we wish to be bound to</param>
 		/// <param name="action">Action to call</param>
 		/// <param name="delayTime">Time in seconds</param>
-		public static Coroutine DelayAction_ByCo(this MonoBehaviour target, Action action, float delayTime)
+		public static Coroutine DelayAction_ByCo(this MonoBehaviour target, Action action, float delayTime = 0)
 		{
 			// On an inactive object nothing starts and the action never runs.
 			if (!target.gameObject.activeSelf)
@@ -320,7 +320,7 @@ namespace FenriNex
 			return newList;
 		}
 
-		public static void ClearChild(Transform parent)
+		public static void ClearChild(this Transform parent)
 		{
 			// Count is read once. Destroy is deferred to the end of the frame, so child indices
 			// stay valid in the loop.
