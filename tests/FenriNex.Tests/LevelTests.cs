@@ -133,7 +133,7 @@ namespace FenriNex.Tests
             game.Wait(0.5f);
             Fight(() => Open("GameWinForm"));
             game.Wait(1f);
-            Assert.Contains("starDesc \"关卡评价：5颗星\"", game.Show());
+            Assert.Contains("starDesc \"关卡评价：5颗星\"\n  btnAdDouble\n    Extra\n", game.Show());
             game.Click("GameWinForm/btnAdDouble");
             Assert.Contains("msg \"未能超过上次成绩\"", game.Show());
             Assert.Equal(30, SettingUtility.GetUserStar());
