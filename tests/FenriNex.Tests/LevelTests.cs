@@ -16,7 +16,7 @@ namespace FenriNex.Tests
 
         static int Count(string screen, string line) => screen.Split('\n').Count(a => a.Trim() == line);
 
-        /// <summary>Menu, start button, the level map once it has started.</summary>
+        /// <summary>The menu's start button, then the level map once its Start has run.</summary>
         static void ToMap(Game game)
         {
             game.Click("MenuForm/btnKaishiYX");
@@ -63,6 +63,7 @@ namespace FenriNex.Tests
             game.Wait(0.5f);
             Assert.Equal("skin5", Player.Instance.anim.skeleton.Skin);
             Assert.Contains("tips \"第1/2回合\"", game.Show());
+            // Level 6 opens with a line of four: the fourth kill in a row shows the combo count.
             Fight(() => GameController.Instance.scoreKill == 4);
             game.Wait(0.1f);
             Assert.Contains("lastHit\n      value \"4\"", game.Show());
