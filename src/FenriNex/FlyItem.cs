@@ -33,6 +33,7 @@ namespace FenriNex
 			this.FlyItemCfg = flyitemCfg;
 			this.IsRightFly = IsRightFly;
 			this.DamageVal = damageVal;
+			this.LastAttackEmy = null;
 			// A positive effect code marks an enemy projectile. Zero, the default, means it
 			// belongs to the player and has no hit-reaction effect.
 			if (EnemyFlyItemEffect > 0) {
