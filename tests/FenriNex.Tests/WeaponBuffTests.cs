@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+
+namespace FenriNex.Tests
+{
+    /// <summary>Jobs 10 and 11: weapons, thrown items and buffs, played in levels 2, 3 and 4.</summary>
+    public class WeaponBuffTests
+    {
+        static Player Hero => Player.Instance;
+
+        /// <summary>Enters the level by its slot on the level map.</summary>
+        static Game Enter(int level)
+        {
+            var game = new Game(settings: "{\"Setting.NickName\":\"阿狼\",\"Setting.LevelCurrent\":\"4\"}");
+            game.Click("MenuForm/btnKaishiYX");
+            game.Wait(0.5f);
+            game.Click("slot (" + level + ")/slotLight");
+            game.Wait(0.5f);
+            return game;
+        }
+
+        static Enemy Foe(int id) => GameController.Instance.enemyList.SelectMany(a => a).FirstOrDefault(a => a.enemyCfg.Id == id && a.HP > 0);
+
+        static float Dist(Component c) => Mathf.Abs(c.transform.position.x - Hero.transform.position.x);
+
+        static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 900 && !done(); i++) Host.Step();
+            Assert.True(done());
+        }
+
+        /// <summary>Taps the key, then lets the hero's dash and strike end.</summary>
+        static void Tap(KeyCode key, float wait = 0.3f)
+        {
+            Host.Key(key);
+            Host.Wait(wait);
+        }
+
+        /// <summary>Once the enemy comes within the distance, taps its side; gives the enemy.</summary>
+        static Enemy Strike(int id, float within = 3, float wait = 0.3f)
+        {
+            Until(() => Foe(id) != null && Dist(Foe(id)) <= within);
+            var foe = Foe(id);
+            Tap(foe.isRightPos ? KeyCode.D : KeyCode.A, wait);
+            return foe;
+        }
+
+        [Fact]
+        public void WeaponIsDroppedPickedUpUsedAndThrown()
+        {
+            using var game = Enter(2);
+            Strike(3);
+            Strike(3);   // its death drops the sword where the hero stands
+            Assert.Equal(1, Hero.weaponEquip.WeaponCfg.Id);
+            Assert.Equal(2, Hero.weaponEquip.LeftUseCount);
+            Assert.Equal(Globe.DistancePlayerAttack + 0.5f, Hero.disAttak);
+
+            // Past the bare reach, and its 2 HP go in one strike; it drops the throwing knives.
+            var foe = Strike(16, 3.6f);
+            Assert.Equal(0, foe.HP);
+            Until(() => Hero.weaponEquip?.WeaponCfg.Id == 2);
+
+            float x = Hero.transform.position.x;
+            for (int uses = 3; uses > 0; uses--)
+            {
+                Assert.Equal(uses, Hero.weaponEquip.LeftUseCount);
+                foe = Strike(uses == 2 ? 2 : 1, 5, 0);
+                Assert.Contains(GameController.Instance.FlyItemList, a => a.IsPlayers && a.FlyItemCfg.Id == (uses == 1 ? 3 : 2));
+                Until(() => foe.HP == 0);
+            }
+            Assert.Equal(x, Hero.transform.position.x);
+            Assert.Null(Hero.weaponEquip);
+            Assert.Equal(Globe.DistancePlayerAttack, Hero.disAttak);
+        }
+
+        static FlyItem Thrown()
+        {
+            Until(() => GameController.Instance.FlyItemList.Any(a => !a.IsPlayers && Dist(a) < 1.5f));
+            return GameController.Instance.FlyItemList.Single();
+        }
+
+        [Fact]
+        public void ThrownItemsAreDodgedReflectedTurnedAndTakenAsAWeapon()
+        {
+            using var game = Enter(3);
+            var items = GameController.Instance.FlyItemList;
+            Thrown();
+            Tap(KeyCode.D);
+            Assert.Empty(items);
+
+            // Reflected: the hero's now, it flies on and fells the enemy coming from behind.
+            var item = Thrown();
+            Tap(KeyCode.D);
+            Assert.True(item.IsPlayers);
+            Assert.False(item.IsRightFly);
+            Until(() => GameController.Instance.scoreKill == 1);
+
+            // Turned: thrown from the left, it flies back and fells the enemy behind the thrower.
+            item = Thrown();
+            Assert.True(item.IsRightFly);
+            Tap(KeyCode.A);
+            Assert.True(item.IsPlayers);
+            Assert.False(item.IsRightFly);
+            Until(() => GameController.Instance.scoreKill == 2);
+
+            Thrown();
+            Tap(KeyCode.D);
+            Assert.Empty(items);
+            Assert.Equal(2, Hero.weaponEquip.WeaponCfg.Id);
+            Assert.Equal(5, Hero.HP);
+        }
+
+        [Fact]
+        public void DroppedBuffsReachHealShieldFreezeFightBackAndDamageAll()
+        {
+            using var game = Enter(4);
+            Strike(10);
+            Assert.Contains("buffName", game.Show());
+            Until(() => Foe(2) != null && Dist(Foe(2)) < 6);
+            Assert.True(Dist(Foe(2)) > Globe.DistancePlayerAttack + 2);
+            Assert.Equal(0, Strike(2, 6).HP);
+
+            Until(() => Hero.HP == 4);
+            Strike(1);
+            Strike(11);
+            Assert.Equal(5, Hero.HP);
+
+            Strike(8);
+            var shield = Hero.BuffList.OfType<BuffShield>().Single();
+            var other = Foe(1);
+            Strike(9);
+            Host.Wait(0.5f);
+            Assert.Equal(0.2f, other.timeScale, 3);
+            Until(() => shield.LeftUseCount == 1);
+            Assert.Equal(5, Hero.HP);
+            Strike(1);
+
+            Strike(12);
+            other = Foe(1);
+            Until(() => other.HP == 0);
+            Assert.Equal(5, Hero.HP);
+            Until(() => Foe(2) != null);
+            other = Foe(2);
+            Strike(13);
+            Assert.Equal(0, other.HP);
+        }
+    }
+}
