@@ -59,6 +59,8 @@ namespace FenriNex.Tests
             Assert.Equal(Globe.DistancePlayerAttack + 0.5f, Hero.disAttak);
 
             // Past the bare reach, and its 2 HP go in one strike; it drops the throwing knives.
+            Until(() => Foe(16) != null && Dist(Foe(16)) <= 3.6f);
+            Assert.True(Dist(Foe(16)) > Globe.DistancePlayerAttack);
             var foe = Strike(16, 3.6f);
             Assert.Equal(0, foe.HP);
             Until(() => Hero.weaponEquip?.WeaponCfg.Id == 2);
@@ -88,7 +90,7 @@ namespace FenriNex.Tests
             using var game = Enter(3);
             var items = GameController.Instance.FlyItemList;
             Thrown();
-            Tap(KeyCode.D);
+            Tap(KeyCode.D);   // dodged: it is gone
             Assert.Empty(items);
 
             // Reflected: the hero's now, it flies on and fells the enemy coming from behind.
@@ -107,7 +109,7 @@ namespace FenriNex.Tests
             Until(() => GameController.Instance.scoreKill == 2);
 
             Thrown();
-            Tap(KeyCode.D);
+            Tap(KeyCode.D);   // taken as the hero's weapon
             Assert.Empty(items);
             Assert.Equal(2, Hero.weaponEquip.WeaponCfg.Id);
             Assert.Equal(5, Hero.HP);
@@ -117,7 +119,7 @@ namespace FenriNex.Tests
         public void DroppedBuffsReachHealShieldFreezeFightBackAndDamageAll()
         {
             using var game = Enter(4);
-            Strike(10);
+            Strike(10);   // reach: no limit
             Assert.Contains("buffName", game.Show());
             Until(() => Foe(2) != null && Dist(Foe(2)) < 6);
             Assert.True(Dist(Foe(2)) > Globe.DistancePlayerAttack + 2);
@@ -125,26 +127,26 @@ namespace FenriNex.Tests
 
             Until(() => Hero.HP == 4);
             Strike(1);
-            Strike(11);
+            Strike(11);   // heal
             Assert.Equal(5, Hero.HP);
 
-            Strike(8);
+            Strike(8);    // shield: two hits
             var shield = Hero.BuffList.OfType<BuffShield>().Single();
             var other = Foe(1);
-            Strike(9);
+            Strike(9);    // freeze: the others' time runs at a fifth
             Host.Wait(0.5f);
             Assert.Equal(0.2f, other.timeScale, 3);
             Until(() => shield.LeftUseCount == 1);
             Assert.Equal(5, Hero.HP);
             Strike(1);
 
-            Strike(12);
+            Strike(12);   // fight-back: the striker gets the hit
             other = Foe(1);
             Until(() => other.HP == 0);
             Assert.Equal(5, Hero.HP);
             Until(() => Foe(2) != null);
             other = Foe(2);
-            Strike(13);
+            Strike(13);   // damage to every other enemy
             Assert.Equal(0, other.HP);
         }
     }
