@@ -374,13 +374,13 @@ namespace FenriNex
                         moveSpeed_Surival = moveSpeed_Xishu * 2;
                         return;
                     }
-                    // Linear interpolation of the speed factor across the current time band.
-                    // Example: band 60–120 s with factors 1 to 2, at 90 s the factor is 1 +
-                    // (2-1)/(120-60)*30 = 1.5. Equal start and end times would divide by zero.
-                    float xishu = curSurivalTimeSpeedCfg.StartXishu + (curSurivalTimeSpeedCfg.EndXishu - curSurivalTimeSpeedCfg.StartXishu) / (curSurivalTimeSpeedCfg.EndTime - curSurivalTimeSpeedCfg.StartTime) * (gamePlaySeconds - curSurivalTimeSpeedCfg.StartTime);
                     Log.Info("moveSpeed_Surival=="+moveSpeed_Surival);
-                    moveSpeed_Surival = moveSpeed_Xishu * xishu;
                 }
+                // Linear interpolation of the speed factor across the current time band.
+                // Example: band 60–120 s with factors 1 to 2, at 90 s the factor is 1 +
+                // (2-1)/(120-60)*30 = 1.5. Equal start and end times would divide by zero.
+                float xishu = curSurivalTimeSpeedCfg.StartXishu + (curSurivalTimeSpeedCfg.EndXishu - curSurivalTimeSpeedCfg.StartXishu) / (curSurivalTimeSpeedCfg.EndTime - curSurivalTimeSpeedCfg.StartTime) * (gamePlaySeconds - curSurivalTimeSpeedCfg.StartTime);
+                moveSpeed_Surival = moveSpeed_Xishu * xishu;
             }
             #endregion
 
@@ -694,7 +694,8 @@ namespace FenriNex
 
                 // The endless result screen also opens when the request fails, with zero stars, so
                 // the player always gets a result.
-                GameEntry.UI.OpenUIForm((int)UIFormId.SurivalResultForm, string.Format("{0},0", scoreKill));
+                if (!IsModeLevel)//无尽模式
+                    GameEntry.UI.OpenUIForm((int)UIFormId.SurivalResultForm, string.Format("{0},0", scoreKill));
             }
         }
 
