@@ -134,6 +134,16 @@ namespace FenriNex.Tests
             Assert.DoesNotContain("time", game.Show());
             game.Click("RankForm/btnHelp");
             Assert.Contains("message \"" + GameEntry.Localization.GetString("Rank2Help") + "\"", game.Show());
+            game.Click("Dialog2Form/btnConfirm");
+            game.Click("RankForm/btnClose");
+
+            string me = "\"UserId\":\"" + Globe.UserId + "\"";
+            server.Handle("{\"Action\":\"StartGame\"," + me + ",\"Mode\":2,\"Level\":\"-1\"}");
+            server.Handle("{\"Action\":\"SaveGameResult\"," + me + ",\"GameLogId\":15,\"Result\":75}");
+            game.Click("MenuForm/btnPaiHang");
+            game.Wait(0.2f);
+            Assert.Contains("rank1 \"8\"", game.Show());
+            Assert.Contains("score1 \"75\"", game.Show());
         }
 
         [Fact]
