@@ -270,21 +270,12 @@ namespace UnityGameFramework.Runtime
         public void LoadAsset(string assetName, Type assetType, LoadAssetCallbacks loadAssetCallbacks, object userData = null)
         {
             if (string.IsNullOrEmpty(assetName) || loadAssetCallbacks == null) throw new GameFrameworkException("Asset name or callbacks are invalid.");
-            Object asset = Host.LoadAsset(assetName, assetType ?? TypeOf(assetName));
+            Object asset = Host.LoadAsset(assetName, assetType);
             if (asset != null) { loadAssetCallbacks.LoadAssetSuccessCallback(assetName, asset, 0f, userData); return; }
             string msg = "Can not load asset '" + assetName + "'.";
             if (loadAssetCallbacks.LoadAssetFailureCallback != null) loadAssetCallbacks.LoadAssetFailureCallback(assetName, LoadResourceStatus.NotExist, msg, userData);
             else Log.Warning(msg);
         }
-
-        private static Type TypeOf(string assetName) => Path.GetExtension(assetName).ToLowerInvariant() switch
-        {
-            ".prefab" or ".unity" => typeof(GameObject),
-            ".txt" or ".json" or ".bytes" or ".csv" => typeof(TextAsset),
-            ".mat" => typeof(Material),
-            ".wav" or ".mp3" or ".ogg" => typeof(AudioClip),
-            _ => typeof(Sprite),
-        };
     }
 
     public sealed class SceneComponent : GameFrameworkComponent
