@@ -44,8 +44,7 @@ namespace FenriNex
             // 恢复各声音组的静音设置。
             foreach (string soundGroupName in SoundGroupNames)
             {
-                bool muted = GameEntry.Setting.GetBool(string.Format(Constant.Setting.SoundGroupMuted, soundGroupName), false);
-                GameEntry.Sound.Mute(soundGroupName, muted);
+                GameEntry.Sound.GetSoundGroup(soundGroupName).Mute = GameEntry.Setting.GetBool(string.Format(Constant.Setting.SoundGroupMuted, soundGroupName), false);
             }
 
             AdManager.initAd();
