@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameFramework.Resource;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGameFramework.Runtime;
@@ -17,6 +16,8 @@ namespace FenriNex
             public float TimeLeft;
         }
 
+        private const string ShowMsgKey = "ShowMsg";
+
         private readonly List<ShowMsgItem> m_ShowMsgItems = new List<ShowMsgItem>();
         private Transform m_Root;
 
@@ -30,81 +31,43 @@ namespace FenriNex
         }
 
         /// <summary>
-        /// 显示一条消息提示，time 秒（不受时间缩放影响）后隐藏。
+        /// 显示一条消息提示，time 秒（不受时间缩放影响）后回收。
         /// </summary>
         public void SpawnShowMsg(string msg, float time)
         {
-            ShowMsgItem item = null;
-            m_ShowMsgItems.RemoveAll(a => a.Obj == null);
-            foreach (ShowMsgItem a in m_ShowMsgItems)
+            GameEntry.MyObjectPool.Spawn_Async(ShowMsgKey, AssetUtility.GetUIItemAsset(ShowMsgKey), (obj, isFirst) =>
             {
-                if (!a.Obj.activeSelf)
-                {
-                    item = a;
-                    break;
-                }
-            }
-
-            if (item == null)
-            {
-                GameObject template = LoadTemplate(AssetUtility.GetUIItemAsset("ShowMsg"));
-                if (template == null)
-                {
-                    return;
-                }
-
-                item = new ShowMsgItem { Obj = Instantiate(template, m_Root) };
-                m_ShowMsgItems.Add(item);
-            }
-
-            item.Obj.transform.Find("msg").GetComponent<Text>().text = msg;
-            item.Obj.transform.SetAsLastSibling();
-            item.Obj.SetActive(true);
-            item.TimeLeft = time;
+                obj.transform.Find("msg").GetComponent<Text>().text = msg;
+                obj.transform.SetAsLastSibling();
+                m_ShowMsgItems.Add(new ShowMsgItem { Obj = obj, TimeLeft = time });
+            }, m_Root);
         }
 
         /// <summary>
-        /// 在 parent 下创建一个血格。
+        /// 在 parent 下创建一个血格（资源组件同步加载，回调在返回前执行）。
         /// </summary>
         public UIItemBase SpawnHPSlot(Transform parent)
         {
-            GameObject template = LoadTemplate(AssetUtility.GetUIItemAsset("HPSlot"));
-            if (template == null)
+            UIItemBase slot = null;
+            GameEntry.MyObjectPool.Spawn_Async("HPSlot", AssetUtility.GetUIItemAsset("HPSlot"), (obj, isFirst) =>
             {
-                return null;
-            }
-
-            return Instantiate(template, parent).GetOrAddComponent<UIItemBase>();
+                slot = obj.GetOrAddComponent<UIItemBase>();
+            }, parent);
+            return slot;
         }
 
         private void Update()
         {
-            foreach (ShowMsgItem item in m_ShowMsgItems)
+            for (int i = m_ShowMsgItems.Count - 1; i >= 0; i--)
             {
-                if (item.Obj == null || !item.Obj.activeSelf)
-                {
-                    continue;
-                }
-
+                ShowMsgItem item = m_ShowMsgItems[i];
                 item.TimeLeft -= Time.unscaledDeltaTime;
                 if (item.TimeLeft <= 0f)
                 {
-                    item.Obj.SetActive(false);
+                    m_ShowMsgItems.RemoveAt(i);
+                    GameEntry.MyObjectPool.Unspawn(ShowMsgKey, item.Obj);
                 }
             }
-        }
-
-        // 资源组件在这里同步加载，回调在 LoadAsset 返回前执行。
-        private static GameObject LoadTemplate(string assetName)
-        {
-            GameObject template = null;
-            GameEntry.Resource.LoadAsset(assetName, typeof(GameObject), new LoadAssetCallbacks(
-                (loadedAssetName, asset, duration, userData) => template = (GameObject)asset,
-                (loadedAssetName, status, errorMessage, userData) =>
-                {
-                    Log.Warning("Can not load UI item '{0}': {1}", loadedAssetName, errorMessage);
-                }));
-            return template;
         }
     }
 }
