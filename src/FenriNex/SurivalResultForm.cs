@@ -20,9 +20,9 @@ namespace FenriNex
             base.OnOpen(userData);
             SetAutoLogPage(PageId.GameResult);
 
-            string[] values = (userData as string ?? "0,0").Split(',');
+            string[] values = ((string)userData).Split(',');
             scoreText.text = values[0];
-            starText.text = values.Length > 1 ? values[1] : "0";
+            starText.text = values[1];
         }
 
         /// <summary>
