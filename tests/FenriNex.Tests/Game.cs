@@ -48,6 +48,15 @@ namespace FenriNex.Tests
 
         public void Wait(float seconds) => Host.Wait(seconds);
 
+        public static bool IsOpen(string form) => GameEntry.UI.HasUIForm(AssetUtility.GetUIFormAsset(form));
+
+        /// <summary>Runs frames until done, for at most that much game time.</summary>
+        public static void Until(Func<bool> done, float seconds = 30)
+        {
+            for (int i = 0; i < seconds * 30 && !done(); i++) Host.Step();
+            Assert.True(done());
+        }
+
         /// <summary>The API server stand-in on the address that the build info names.</summary>
         public static ApiServer.Server StartServer()
         {

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Headless;
 using UnityEngine.UI;
 using Xunit;
+using static FenriNex.Tests.Game;
 
 namespace FenriNex.Tests
 {
@@ -11,8 +12,6 @@ namespace FenriNex.Tests
     public class LevelTests
     {
         static string Profile(string more) => "{\"Setting.NickName\":\"阿狼\"" + more + "}";
-
-        static bool Open(string form) => GameEntry.UI.HasUIForm(AssetUtility.GetUIFormAsset(form));
 
         static int Count(string screen, string line) => screen.Split('\n').Count(a => a.Trim() == line);
 
@@ -43,12 +42,6 @@ namespace FenriNex.Tests
             Assert.True(done());
         }
 
-        static void WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 3000 && !done(); i++) Host.Step();
-            Assert.True(done());
-        }
-
         [Fact]
         public void WonLevelRatesStarsSavesThemAndTheMapShowsThem()
         {
@@ -67,7 +60,7 @@ namespace FenriNex.Tests
             Fight(() => GameController.Instance.scoreKill == 4);
             game.Wait(0.1f);
             Assert.Contains("lastHit\n      value \"4\"", game.Show());
-            Fight(() => Open("GameWinForm"));
+            Fight(() => IsOpen("GameWinForm"));
             game.Wait(1f);
             screen = game.Show();
             Assert.Equal(5, Count(screen, "star"));
@@ -103,10 +96,10 @@ namespace FenriNex.Tests
             Fight(() => GameController.Instance.curRoundNO == 2, right => game.Click(right ? "GameForm/btnRight" : "GameForm/btnLeft"));
             game.Wait(0.1f);
             Assert.Contains("tips \"第2/2回合\"", game.Show());
-            WaitFor(() => Player.Instance.HP == 3);
+            Until(() => Player.Instance.HP == 3, 100);
             game.Wait(0.6f);
             Assert.Equal(3, Count(game.Show(), "hpIcon"));
-            WaitFor(() => Open("GameLoseForm"));
+            Until(() => IsOpen("GameLoseForm"), 100);
             Assert.Contains("starDesc \"关卡评价：0颗星\"", game.Show());
 
             game.Click("GameLoseForm/btnFuhuo");
@@ -115,10 +108,10 @@ namespace FenriNex.Tests
             Assert.Contains("score \"1击杀\"", screen);
             Assert.Contains("tips \"第2/2回合\"", screen);
             Assert.Equal(5, Count(screen, "hpIcon"));
-            WaitFor(() => Open("GameLoseForm"));
+            Until(() => IsOpen("GameLoseForm"), 100);
             game.Click("GameLoseForm/btnFuhuo");
             Assert.Contains("msg \"复活全场只能使用一次，无法继续使用了\"", game.Show());
-            Assert.True(Open("GameLoseForm"));
+            Assert.True(IsOpen("GameLoseForm"));
             game.Click("GameLoseForm/btnBack");
             game.Wait(0.5f);
             Assert.StartsWith("LevelMapForm", game.Show());
@@ -132,7 +125,7 @@ namespace FenriNex.Tests
             ToMap(game);
             game.Click("LevelMapForm/scroll/content/map0/slot (6)/slotLight");
             game.Wait(0.5f);
-            Fight(() => Open("GameWinForm"));
+            Fight(() => IsOpen("GameWinForm"));
             game.Wait(1f);
             Assert.Contains("starDesc \"关卡评价：5颗星\"\n  btnAdDouble\n    Extra\n", game.Show());
             game.Click("GameWinForm/btnAdDouble");
@@ -143,7 +136,7 @@ namespace FenriNex.Tests
             game.Click("GameWinForm/btnAgain");
             game.Wait(0.5f);
             Assert.Contains("score \"0击杀\"\n    level \"第6关\"", game.Show());
-            Fight(() => Open("GameWinForm"));
+            Fight(() => IsOpen("GameWinForm"));
             game.Wait(1f);
             game.Click("GameWinForm/btnSkill");
             game.Wait(0.5f);
@@ -203,7 +196,7 @@ namespace FenriNex.Tests
             game.Click("DialogForm/btnConfirm");
             game.Wait(0.5f);
             Assert.StartsWith("LevelMapForm", game.Show());
-            Assert.False(Open("GameForm"));
+            Assert.False(IsOpen("GameForm"));
         }
 
         [Fact]
@@ -219,10 +212,10 @@ namespace FenriNex.Tests
             game.Click("LevelMapForm/story");
             Assert.Contains("content \"交给我吧！\"\n    talker \"阿狼\"", game.Show());
             Assert.Equal(1f, form.Find("story/npc0").GetComponent<Image>().color.a);
-            Assert.False(Open("GameForm"));
+            Assert.False(IsOpen("GameForm"));
             game.Click("LevelMapForm/story");
             game.Wait(0.5f);
-            Assert.True(Open("GameForm"));
+            Assert.True(IsOpen("GameForm"));
             Assert.Equal(1, SettingUtility.GetStoryNum());
 
             game.Click("GameForm/UIInfo/btnPause");
@@ -230,7 +223,7 @@ namespace FenriNex.Tests
             game.Wait(0.5f);
             game.Click("LevelMapForm/btnStart");
             game.Wait(0.5f);
-            Assert.True(Open("GameForm"));
+            Assert.True(IsOpen("GameForm"));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.Headless;
 using UnityEngine.UI;
 using Xunit;
+using static FenriNex.Tests.Game;
 
 namespace FenriNex.Tests
 {
@@ -24,7 +25,7 @@ namespace FenriNex.Tests
             Assert.StartsWith("MenuForm", game.Show());
             Assert.Equal("", SettingUtility.GetNickName());
             Assert.Contains("api request error=> 'Connection refused", game.Log);
-            Assert.False(GameEntry.UI.HasUIForm(Form("CreateForm")));
+            Assert.False(IsOpen("CreateForm"));
         }
 
         [Fact]
@@ -50,7 +51,7 @@ namespace FenriNex.Tests
             Assert.True(IsTableName(name), name);
             game.Click("CreateForm/btnBaoCun");
             game.Wait(0.2f);
-            Assert.False(GameEntry.UI.HasUIForm(Form("CreateForm")));
+            Assert.False(IsOpen("CreateForm"));
             Assert.Equal(name, SettingUtility.GetNickName());
             Assert.Contains("nickName \"" + name + "\"", game.Show());
             Assert.Contains("\"NickName\":\"" + name + "\"", server.Handle("{\"Action\":\"GetUseInfo\",\"UserId\":\"" + Globe.UserId + "\"}"));
@@ -100,7 +101,7 @@ namespace FenriNex.Tests
             Assert.Contains("[DataLog] SkinUnlock 5", game.Log);
             game.Click("AvatarForm/btnGengHuan");
             Assert.Equal(5, SettingUtility.GetAvatarId());
-            Assert.False(GameEntry.UI.HasUIForm(Form("AvatarForm")));
+            Assert.False(IsOpen("AvatarForm"));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Headless;
 using UnityEngine.UI;
 using Xunit;
+using static FenriNex.Tests.Game;
 
 namespace FenriNex.Tests
 {
@@ -11,8 +12,6 @@ namespace FenriNex.Tests
     public class SkillDuelSurvivalTests
     {
         const string Returning = "\"Setting.NickName\":\"阿狼\",\"Setting.UserRegisterTime\":\"2024-01-01 10:00\",\"Setting.Storys\":\"1\"";
-
-        static bool IsOpen(string form) => GameEntry.UI.HasUIForm(AssetUtility.GetUIFormAsset(form));
 
         static Enemy[] Enemies => GameController.Instance.enemyList.SelectMany(a => a).ToArray();
 
@@ -52,12 +51,6 @@ namespace FenriNex.Tests
                 Assert.True(done());
         }
 
-        static void Until(Func<bool> done, float seconds = 30)
-        {
-            for (int i = 0; i < seconds * 30 && !done(); i++)
-                Host.Step();
-            Assert.True(done());
-        }
 
         [Fact]
         public void AKillDropsALearnedSkillIntoTheSlotAndUsingItHitsBothSides()

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
+using static FenriNex.Tests.Game;
 
 namespace FenriNex.Tests
 {
@@ -26,11 +27,6 @@ namespace FenriNex.Tests
 
         static float Dist(Component c) => Mathf.Abs(c.transform.position.x - Hero.transform.position.x);
 
-        static void Until(Func<bool> done)
-        {
-            for (int i = 0; i < 900 && !done(); i++) Host.Step();
-            Assert.True(done());
-        }
 
         /// <summary>Taps the key, then lets the hero's dash and strike end.</summary>
         static void Tap(KeyCode key, float wait = 0.3f)
