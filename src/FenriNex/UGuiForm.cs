@@ -15,11 +15,6 @@ namespace FenriNex
         /// <param name="ignoreFade">是否忽略淡出（这里没有淡出，立即关闭）。</param>
         public void Close(bool ignoreFade = false)
         {
-            if (!Available)
-            {
-                return;
-            }
-
             GameEntry.UI.CloseUIForm(UIForm);
         }
 
