@@ -40,6 +40,11 @@ namespace FenriNex
             GameEntry.Event.Subscribe(WebRequestSuccessEventArgs.EventId, OnWebRequestSuccess);
             GameEntry.Event.Subscribe(WebRequestFailureEventArgs.EventId, OnWebRequestFailure);
             QQ.transform.GetChild(0).GetComponent<Text>().text = GameEntry.Config.GetString("QQNum");
+            // 首次运行（showInfo 记下注册时间之前）打开隐私引导。
+            if (SettingUtility.IsAppInstall())
+            {
+                GameEntry.UI.OpenUIForm(UIFormId.MsgInfoGuideForm);
+            }
             showInfo();
             sign.AnimationState.SetAnimation(0, "animation", true);
             DataLog.Instance.TestEvent("menuForm 0504 1:12..");

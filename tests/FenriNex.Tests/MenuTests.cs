@@ -22,6 +22,7 @@ namespace FenriNex.Tests
         public void FirstRunWithoutServerKeepsTheNameEmptyAndLogsTheFailure()
         {
             using var game = new Game();
+            game.Click("MsgInfoGuideForm/btnClose");
             Assert.StartsWith("MenuForm", game.Show());
             Assert.Equal("", SettingUtility.GetNickName());
             Assert.Contains("api request error=> 'Connection refused", game.Log);
@@ -35,6 +36,7 @@ namespace FenriNex.Tests
             using var game = new Game();
             string name = SettingUtility.GetNickName();
             Assert.True(IsTableName(name), name);
+            Assert.StartsWith("CreateForm", game.Show());
             Assert.Contains("nickName \"" + name + "\"", game.Show());
             Assert.Contains("\"NickName\":\"" + name + "\"", server.Handle("{\"Action\":\"GetUseInfo\",\"UserId\":\"" + Globe.UserId + "\"}"));
         }

@@ -12,7 +12,7 @@ namespace FenriNex.Tests
     /// <summary>Jobs 16 to 19: the game API, ads, analytics and the privacy guide.</summary>
     public class ServiceTests
     {
-        const string Returning = "{\"Setting.NickName\":\"阿狼\"}";
+        const string Returning = "{\"Setting.NickName\":\"阿狼\",\"Setting.UserRegisterTime\":\"2024-01-01 10:00\"}";
 
         /// <summary>Keeps the web request events the game receives, by their user data.</summary>
         static List<string> Answers()
@@ -124,20 +124,20 @@ namespace FenriNex.Tests
         }
 
         [Fact]
-        public void PrivacyGuideOpensTheAgreementForEitherDocument()
+        public void PrivacyGuideOpensOnAFirstRunOnlyAndShowsEachDocument()
         {
-            using var game = new Game(settings: Returning);
-            GameEntry.UI.OpenUIForm(UIFormId.MsgInfoGuideForm);
-            game.Click("MsgInfoGuideForm/btnYongHu");
-            Assert.StartsWith("XieYiForm", game.Show());
-            game.Click("XieYiForm/btnClose");
+            using (new Game(settings: Returning))
+            {
+                Assert.False(Game.IsOpen("MsgInfoGuideForm"));
+            }
+            using var game = new Game();
+            Assert.StartsWith("MsgInfoGuideForm", game.Show());
             game.Click("MsgInfoGuideForm/btnYinSi");
-            Assert.StartsWith("XieYiForm", game.Show());
+            Assert.StartsWith("XieYiForm\n  title \"隐私政策\"", game.Show());
             game.Click("XieYiForm/btnClose");
-
             var link = GameEntry.UI.GetUIForm(AssetUtility.GetUIFormAsset("MsgInfoGuideForm")).GetComponentInChildren<HyperlinkText>();
             link.onHrefClick.Invoke("yhxy");
-            Assert.StartsWith("XieYiForm", game.Show());
+            Assert.StartsWith("XieYiForm\n  title \"用户协议\"", game.Show());
         }
     }
 }

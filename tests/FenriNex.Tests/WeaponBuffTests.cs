@@ -15,7 +15,7 @@ namespace FenriNex.Tests
         /// <summary>Enters the level by its slot on the level map.</summary>
         static Game Enter(int level)
         {
-            var game = new Game(settings: "{\"Setting.NickName\":\"阿狼\",\"Setting.LevelCurrent\":\"4\"}");
+            var game = new Game(settings: "{\"Setting.NickName\":\"阿狼\",\"Setting.UserRegisterTime\":\"2024-01-01 10:00\",\"Setting.LevelCurrent\":\"4\"}");
             game.Click("MenuForm/btnKaishiYX");
             game.Wait(0.5f);
             game.Click("slot (" + level + ")/slotLight");
