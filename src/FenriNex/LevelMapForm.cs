@@ -329,7 +329,7 @@ namespace FenriNex
 
             jiefangdu = lvStar / 50f;
             jieFangDu.fillAmount = jiefangdu;
-            jieFangDuTex.text = jiefangdu * 100f + "%";
+            jieFangDuTex.text = Mathf.RoundToInt(jiefangdu * 100f) + "%";
         }
 
         private void OnDestroy()

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (the player loop and scene; UnityEngine.Headless.Host drives it), headless.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using UnityEngine.UI;
@@ -255,12 +256,31 @@ namespace UnityEngine.Headless
                 }
             }
             foreach (var root in UIRoots()) Print(root.transform, 0);
+            // Then the game world: each drawn object (a renderer or a TextMesh) with its x position,
+            // indented under the drawn object it is part of, and the UI on a world-space canvas; the
+            // background is left out.
+            void World(Transform t, int depth)
+            {
+                if (!t.gameObject.activeSelf || t.name == "bg") return;
+                var mesh = t.GetComponent<TextMesh>();
+                bool canvas = t.GetComponent<Canvas>() != null, drawn = canvas || mesh != null || t.GetComponent<Renderer>() != null;
+                if (drawn)
+                {
+                    sb.Append(' ', depth * 2).Append(Plain(t.name)).Append(' ').Append(t.position.x.ToString("0.0", CultureInfo.InvariantCulture));
+                    if (mesh != null) sb.Append(" \"").Append(mesh.text).Append('"');
+                    sb.Append('\n');
+                }
+                if (canvas) Print(t, depth + 1);
+                else foreach (Transform c in t) World(c, drawn ? depth + 1 : depth);
+            }
+            foreach (var root in Engine.Roots().Where(r => r.GetComponent<Canvas>() == null)) World(root.transform, 0);
             return sb.ToString();
         }
 
-        public static bool Click(string path)
+        // The active node at PATH, which starts with the name of an open form.
+        static Transform Find(string path)
         {
-            if (string.IsNullOrEmpty(path)) return false;
+            if (string.IsNullOrEmpty(path)) return null;
             int slash = path.IndexOf('/');
             string first = slash < 0 ? path : path.Substring(0, slash);
             Transform found = null;
@@ -268,7 +288,13 @@ namespace UnityEngine.Headless
                 foreach (var go in Engine.PreOrder(root, true))
                     if (go != root && Plain(go.name) == first) found = go.transform;
             if (found != null && slash >= 0) found = found.Find(path.Substring(slash + 1));
-            if (found == null || !found.gameObject.activeInHierarchy) return false;
+            return found != null && found.gameObject.activeInHierarchy ? found : null;
+        }
+
+        public static bool Click(string path)
+        {
+            var found = Find(path);
+            if (found == null) return false;
             try
             {
                 var button = found.GetComponent<Button>();
@@ -278,6 +304,15 @@ namespace UnityEngine.Headless
             }
             catch (Exception e) { Debug.LogError(e); return true; }
             return false;
+        }
+
+        // Sets the vertical position of the ScrollRect at PATH (0 is the bottom).
+        public static bool Scroll(string path, float y)
+        {
+            var scroll = Find(path)?.GetComponent<ScrollRect>();
+            if (scroll == null) return false;
+            scroll.verticalNormalizedPosition = y;
+            return true;
         }
     }
 }

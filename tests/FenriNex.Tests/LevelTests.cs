@@ -11,7 +11,7 @@ namespace FenriNex.Tests
     /// <summary>Jobs 7 to 9 and the skill-slot unlock of job 12: the level map, a level's fight and its pause panel.</summary>
     public class LevelTests
     {
-        static string Profile(string more) => "{\"Setting.NickName\":\"阿狼\"" + more + "}";
+        static string Profile(string more) => "{\"Setting.NickName\":\"阿狼\",\"Setting.UserRegisterTime\":\"2024-01-01 10:00\"" + more + "}";
 
         static int Count(string screen, string line) => screen.Split('\n').Count(a => a.Trim() == line);
 
@@ -51,6 +51,7 @@ namespace FenriNex.Tests
             string screen = game.Show();
             Assert.Contains("slot (2)\n          slotLight\n          num \"2\"\n          starList\n            gray5\n            star1\n            star2\n            star3\n            star4\n", screen);
             Assert.Contains("slot (6)\n          slotGray\n          slotLight\n          num \"6\"\n", screen);
+            Assert.Contains("text \"30%\"", screen);
 
             game.Click("LevelMapForm/btnStart");
             game.Wait(0.5f);
