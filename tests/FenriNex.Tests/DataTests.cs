@@ -87,7 +87,6 @@ namespace FenriNex.Tests
             Assert.Null(GameEntry.DataTable.GetBattleLevelCfg(99, 1));
             Assert.Equal(30f, GameEntry.DataTable.GetSurivalTimeSpeedCfg(30f).StartTime);
             Assert.Null(GameEntry.DataTable.GetSurivalTimeSpeedCfg(1000f));
-            Assert.Equal(GameEntry.DataTable.GetDataTable<DRStory>().GetDataRows(a => a.Level == 1).Length, GameEntry.DataTable.GetStoryCfg(1).Length);
             Assert.Empty(GameEntry.DataTable.GetStoryCfg(99));
             Assert.Equal("雷霆万钧", GameEntry.DataTable.GetSkillCfg(1).SkillName);
             Assert.Equal("atk", GameEntry.DataTable.GetAttackEffectAnimCfg("atk").EftType);

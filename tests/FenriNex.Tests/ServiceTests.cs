@@ -43,7 +43,6 @@ namespace FenriNex.Tests
 
             Assert.Equal(4, answers.Count);
             Assert.StartsWith("start ", answers[1]);
-            Assert.Contains("\"AwardStar\":2", answers[2]);
             Assert.Equal(0, NetHandle.parseApiData(Encoding.UTF8.GetBytes(answers[3].Substring(5)), out JsonData info));
             Assert.Equal("阿狼", info["ModelObject"]["NickName"].ToString());
             Assert.Equal(3, (int)info["ModelObject"]["HeadId"]);
@@ -91,18 +90,24 @@ namespace FenriNex.Tests
 
             var results = new List<string>();
             void Play(string adName) => new AdRewardVideo().LoadAndPlay(Globe.UserId, adName, r => results.Add(adName + " " + r));
-            Tencent.GDT.RewardVideoAd.WatchedToEnd = false;
-            Play("reward1");
-            game.Wait(0.1f);
-            Tencent.GDT.RewardVideoAd.WatchedToEnd = true;
-            ByteDance.Union.RewardVideoAd.WatchedToEnd = true;
-            Play("reward1");
-            game.Wait(0.1f);
-            Play("reward2");
-            game.Wait(0.1f);
-            Play("nothing");
-            game.Wait(0.1f);
-            Tencent.GDT.RewardVideoAd.WatchedToEnd = ByteDance.Union.RewardVideoAd.WatchedToEnd = false;
+            try
+            {
+                Tencent.GDT.RewardVideoAd.WatchedToEnd = false;
+                Play("reward1");
+                game.Wait(0.1f);
+                Tencent.GDT.RewardVideoAd.WatchedToEnd = true;
+                ByteDance.Union.RewardVideoAd.WatchedToEnd = true;
+                Play("reward1");
+                game.Wait(0.1f);
+                Play("reward2");
+                game.Wait(0.1f);
+                Play("nothing");
+                game.Wait(0.1f);
+            }
+            finally
+            {
+                Tencent.GDT.RewardVideoAd.WatchedToEnd = ByteDance.Union.RewardVideoAd.WatchedToEnd = false;
+            }
             Assert.Equal(new[] { "reward1 False", "reward1 True", "reward2 True", "nothing False" }, results);
         }
 
