@@ -27,12 +27,6 @@ namespace DG.Tweening
                 k => setter((int)Math.Round(start + (endValue - start) * (double)k))));
         }
 
-        public static TweenerCore<Vector3, Vector3, VectorOptions> To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-        {
-            Vector3 start = default;
-            return Add(new TweenerCore<Vector3, Vector3, VectorOptions>(duration, () => start = getter(), k => setter(Lerp(start, endValue, k))));
-        }
-
         internal static Vector3 Lerp(Vector3 a, Vector3 b, float k) =>
             new Vector3(a.x + (b.x - a.x) * k, a.y + (b.y - a.y) * k, a.z + (b.z - a.z) * k);
 

@@ -10,8 +10,8 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InExpo, OutExpo, InOutExpo, InBack, OutBack, InOutBack
+        Linear, OutQuad,
+        InExpo, OutExpo, InBack, OutBack
     }
 
     public abstract class Tween
@@ -99,34 +99,14 @@ namespace DG.Tweening
     {
         public static float Evaluate(Ease e, float t, float s)
         {
-            const float HalfPi = (float)(Math.PI / 2);
             switch (e)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1 - MathF.Cos(t * HalfPi);
-                case Ease.OutSine: return MathF.Sin(t * HalfPi);
-                case Ease.InOutSine: return -0.5f * (MathF.Cos(MathF.PI * t) - 1);
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: { float u = t - 1; return u * u * u + 1; }
-                case Ease.InOutCubic: return t < 0.5f ? 4 * t * t * t : 1 + 4 * (t - 1) * (t - 1) * (t - 1);
                 case Ease.InExpo: return t <= 0 ? 0 : MathF.Pow(2, 10 * (t - 1));
                 case Ease.OutExpo: return t >= 1 ? 1 : 1 - MathF.Pow(2, -10 * t);
-                case Ease.InOutExpo:
-                    if (t <= 0) return 0;
-                    if (t >= 1) return 1;
-                    return t < 0.5f ? 0.5f * MathF.Pow(2, 20 * t - 10) : 1 - 0.5f * MathF.Pow(2, -20 * t + 10);
                 case Ease.InBack: return t * t * ((s + 1) * t - s);
                 case Ease.OutBack: { float u = t - 1; return u * u * ((s + 1) * u + s) + 1; }
-                case Ease.InOutBack:
-                    {
-                        float s2 = s * 1.525f, u = t * 2;
-                        if (u < 1) return 0.5f * u * u * ((s2 + 1) * u - s2);
-                        u -= 2;
-                        return 0.5f * (u * u * ((s2 + 1) * u + s2) + 2);
-                    }
-                default: return 1 - (1 - t) * (1 - t); // OutQuad (also Unset)
+                default: return 1 - (1 - t) * (1 - t); // OutQuad
             }
         }
     }

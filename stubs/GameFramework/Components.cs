@@ -54,21 +54,13 @@ namespace UnityGameFramework.Runtime
         private static void Write(string level, object message) => UnityEngine.Debug.Log("[" + level + "] " + message);
         private static string F(string format, object[] args) => args == null || args.Length == 0 ? format : string.Format(format, args);
 
-        public static void Debug(object message) => Write("Debug", message);
-        public static void Debug(string message) => Write("Debug", message);
-        public static void Debug(string format, params object[] args) => Write("Debug", F(format, args));
         public static void Info(object message) => Write("Info", message);
         public static void Info(string message) => Write("Info", message);
         public static void Info(string format, params object[] args) => Write("Info", F(format, args));
-        public static void Warning(object message) => Write("Warning", message);
         public static void Warning(string message) => Write("Warning", message);
         public static void Warning(string format, params object[] args) => Write("Warning", F(format, args));
-        public static void Error(object message) => Write("Error", message);
         public static void Error(string message) => Write("Error", message);
         public static void Error(string format, params object[] args) => Write("Error", F(format, args));
-        public static void Fatal(object message) => Write("Fatal", message);
-        public static void Fatal(string message) => Write("Fatal", message);
-        public static void Fatal(string format, params object[] args) => Write("Fatal", F(format, args));
     }
 
     public static class UnityExtension
@@ -126,16 +118,9 @@ namespace UnityGameFramework.Runtime
         private readonly Dictionary<string, string> m_Configs = new Dictionary<string, string>();
 
         public void ReadData(string configAssetName) => KeyValueText.Read(configAssetName, m_Configs);
-        public bool HasConfig(string configName) => m_Configs.ContainsKey(configName);
 
-        public bool GetBool(string configName) => Values.Bool(Get(configName), false);
-        public bool GetBool(string configName, bool defaultValue) => Values.Bool(m_Configs.GetValueOrDefault(configName), defaultValue);
-        public int GetInt(string configName) => Values.Int(Get(configName), 0);
-        public int GetInt(string configName, int defaultValue) => Values.Int(m_Configs.GetValueOrDefault(configName), defaultValue);
         public float GetFloat(string configName) => Values.Float(Get(configName), 0f);
-        public float GetFloat(string configName, float defaultValue) => Values.Float(m_Configs.GetValueOrDefault(configName), defaultValue);
         public string GetString(string configName) => Get(configName);
-        public string GetString(string configName, string defaultValue) => m_Configs.GetValueOrDefault(configName, defaultValue);
 
         // Value or null; a missing key logs a warning as the framework does.
         private string Get(string configName)
@@ -151,7 +136,6 @@ namespace UnityGameFramework.Runtime
         private readonly Dictionary<string, string> m_Strings = new Dictionary<string, string>();
 
         public void ReadData(string dictionaryAssetName) => KeyValueText.Read(dictionaryAssetName, m_Strings);
-        public bool HasRawString(string key) => m_Strings.ContainsKey(key);
         public string GetString(string key) => m_Strings.TryGetValue(key, out string v) ? v : "<NoKey>" + key;
     }
 
@@ -178,8 +162,6 @@ namespace UnityGameFramework.Runtime
     {
         private readonly Dictionary<int, List<EventHandler<GameEventArgs>>> m_Handlers = new Dictionary<int, List<EventHandler<GameEventArgs>>>();
         private Queue<(object, GameEventArgs)> m_Queue = new Queue<(object, GameEventArgs)>();
-
-        public bool Check(int id, EventHandler<GameEventArgs> handler) => m_Handlers.TryGetValue(id, out var list) && list.Contains(handler);
 
         public void Subscribe(int id, EventHandler<GameEventArgs> handler)
         {
@@ -228,7 +210,6 @@ namespace UnityGameFramework.Runtime
         private Fsm<IProcedureManager> m_Fsm;
 
         public ProcedureBase CurrentProcedure => (ProcedureBase)m_Fsm?.CurrentState;
-        public bool HasProcedure<T>() where T : ProcedureBase => m_Fsm?.GetState(typeof(T)) != null;
 
         // The first Update (after every Start of that frame) enters the entrance; later ones update it.
         private void Update()
@@ -264,9 +245,6 @@ namespace UnityGameFramework.Runtime
 
     public sealed class ResourceComponent : GameFrameworkComponent
     {
-        public void LoadAsset(string assetName, LoadAssetCallbacks loadAssetCallbacks, object userData = null) =>
-            LoadAsset(assetName, null, loadAssetCallbacks, userData);
-
         public void LoadAsset(string assetName, Type assetType, LoadAssetCallbacks loadAssetCallbacks, object userData = null)
         {
             if (string.IsNullOrEmpty(assetName) || loadAssetCallbacks == null) throw new GameFrameworkException("Asset name or callbacks are invalid.");
@@ -336,17 +314,12 @@ namespace UnityGameFramework.Runtime
 
         public bool HasSetting(string settingName) => m_Settings.ContainsKey(settingName);
         public void RemoveSetting(string settingName) => m_Settings.Remove(settingName);
-        public void RemoveAllSettings() => m_Settings.Clear();
 
         public bool GetBool(string settingName) => GetBool(settingName, false);
         public bool GetBool(string settingName, bool defaultValue) => Values.Bool(m_Settings.GetValueOrDefault(settingName), defaultValue);
         public void SetBool(string settingName, bool value) => m_Settings[settingName] = value ? "true" : "false";
-        public int GetInt(string settingName) => GetInt(settingName, 0);
         public int GetInt(string settingName, int defaultValue) => Values.Int(m_Settings.GetValueOrDefault(settingName), defaultValue);
         public void SetInt(string settingName, int value) => m_Settings[settingName] = value.ToString(CultureInfo.InvariantCulture);
-        public float GetFloat(string settingName) => GetFloat(settingName, 0f);
-        public float GetFloat(string settingName, float defaultValue) => Values.Float(m_Settings.GetValueOrDefault(settingName), defaultValue);
-        public void SetFloat(string settingName, float value) => m_Settings[settingName] = value.ToString("R", CultureInfo.InvariantCulture);
         public string GetString(string settingName) => GetString(settingName, string.Empty);
         public string GetString(string settingName, string defaultValue) => m_Settings.GetValueOrDefault(settingName, defaultValue);
         public void SetString(string settingName, string value) => m_Settings[settingName] = value;
@@ -354,16 +327,12 @@ namespace UnityGameFramework.Runtime
 
     public interface ISoundGroup
     {
-        string Name { get; }
         bool Mute { get; set; }
-        float Volume { get; set; }
     }
 
     public sealed class PlaySoundParams
     {
         public bool Loop { get; set; }
-        public int Priority { get; set; }
-        public float VolumeInSoundGroup { get; set; } = 1f;
     }
 
     public sealed class SoundComponent : GameFrameworkComponent
@@ -372,7 +341,6 @@ namespace UnityGameFramework.Runtime
         {
             public string Name { get; set; }
             public bool Mute { get; set; }
-            public float Volume { get; set; } = 1f;
         }
 
         [SerializeField] private string[] m_SoundGroups = new string[0];
@@ -386,9 +354,7 @@ namespace UnityGameFramework.Runtime
             foreach (string g in m_SoundGroups) m_Groups[g] = new SoundGroup { Name = g };
         }
 
-        public bool HasSoundGroup(string soundGroupName) => m_Groups.ContainsKey(soundGroupName);
         public ISoundGroup GetSoundGroup(string soundGroupName) => m_Groups.GetValueOrDefault(soundGroupName);
-        public bool IsPlaying(int serialId) => m_Playing.ContainsKey(serialId);
         public bool StopSound(int serialId) => m_Playing.Remove(serialId);
         public void StopAllLoadedSounds() => m_Playing.Clear();
 

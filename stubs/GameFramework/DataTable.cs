@@ -11,13 +11,11 @@ namespace GameFramework.DataTable
     {
         int Id { get; }
         bool ParseDataRow(string dataRowString, object userData);
-        bool ParseDataRow(byte[] dataRowBytes, int startIndex, int length, object userData);
     }
 
     public interface IDataTable<T> where T : IDataRow
     {
         int Count { get; }
-        bool HasDataRow(int id);
         T GetDataRow(int id);
         T GetDataRow(Predicate<T> condition);
         T[] GetDataRows(Predicate<T> condition);
@@ -27,10 +25,6 @@ namespace GameFramework.DataTable
 
     public abstract class DataTableBase
     {
-        public string Name { get; internal set; }
-        public abstract Type Type { get; }
-        public abstract int Count { get; }
-
         // Reads a text table: empty lines and '#' lines are skipped, every other line is one row.
         public void ReadData(string dataTableAssetName, int priority, object userData)
         {
@@ -56,8 +50,7 @@ namespace GameFramework.DataTable
         private readonly List<T> m_Rows = new List<T>();
         private readonly Dictionary<int, T> m_ById = new Dictionary<int, T>();
 
-        public override Type Type => typeof(T);
-        public override int Count => m_Rows.Count;
+        public int Count => m_Rows.Count;
 
         internal override void AddRow(string line, object userData, string assetName)
         {
@@ -71,7 +64,6 @@ namespace GameFramework.DataTable
             m_Rows.Add(row);
         }
 
-        public bool HasDataRow(int id) => m_ById.ContainsKey(id);
         public T GetDataRow(int id) => m_ById.TryGetValue(id, out T row) ? row : default;
         public T GetDataRow(Predicate<T> condition) => m_Rows.Find(Check(condition));
         public T[] GetDataRows(Predicate<T> condition) => m_Rows.FindAll(Check(condition)).ToArray();
@@ -114,8 +106,6 @@ namespace UnityGameFramework.Runtime
         public IDataTable<T> GetDataTable<T>() where T : IDataRow, new() =>
             m_Tables.TryGetValue((typeof(T), string.Empty), out DataTableBase t) ? (IDataTable<T>)t : null;
 
-        public bool HasDataTable<T>() where T : IDataRow, new() => m_Tables.ContainsKey((typeof(T), string.Empty));
-
         public DataTableBase CreateDataTable(Type dataRowType, string name)
         {
             if (dataRowType == null || !typeof(IDataRow).IsAssignableFrom(dataRowType) || dataRowType.GetConstructor(Type.EmptyTypes) == null)
@@ -124,7 +114,6 @@ namespace UnityGameFramework.Runtime
             if (m_Tables.ContainsKey((dataRowType, name)))
                 throw new GameFramework.GameFrameworkException("Already exist data table '" + dataRowType.FullName + "." + name + "'.");
             DataTableBase table = (DataTableBase)Activator.CreateInstance(typeof(DataTable<>).MakeGenericType(dataRowType));
-            table.Name = name;
             m_Tables.Add((dataRowType, name), table);
             return table;
         }

@@ -26,31 +26,13 @@ namespace GameFramework
 
     public interface IReference
     {
-        void Clear();
     }
 
     public static class ReferencePool
     {
-        private static readonly Dictionary<Type, Queue<IReference>> s_Free = new Dictionary<Type, Queue<IReference>>();
-
         public static T Acquire<T>() where T : class, IReference, new()
         {
-            lock (s_Free)
-            {
-                if (s_Free.TryGetValue(typeof(T), out Queue<IReference> q) && q.Count > 0) return (T)q.Dequeue();
-            }
             return new T();
-        }
-
-        public static void Release(IReference reference)
-        {
-            if (reference == null) throw new GameFrameworkException("Reference is invalid.");
-            reference.Clear();
-            lock (s_Free)
-            {
-                if (!s_Free.TryGetValue(reference.GetType(), out Queue<IReference> q)) s_Free[reference.GetType()] = q = new Queue<IReference>();
-                if (!q.Contains(reference)) q.Enqueue(reference);
-            }
         }
     }
 
@@ -70,13 +52,8 @@ namespace GameFramework.Fsm
 {
     public interface IFsm<T> where T : class
     {
-        T Owner { get; }
-        string Name { get; }
-        FsmState<T> CurrentState { get; }
-        bool HasData(string name);
         TData GetData<TData>(string name);
         void SetData<TData>(string name, TData data);
-        bool RemoveData(string name);
     }
 
     public abstract class FsmState<T> where T : class
@@ -144,10 +121,8 @@ namespace GameFramework.Fsm
             m_Data.Clear();
         }
 
-        public bool HasData(string name) => m_Data.ContainsKey(name);
         public TData GetData<TData>(string name) => m_Data.TryGetValue(name, out object v) && v is TData d ? d : default;
         public void SetData<TData>(string name, TData data) => m_Data[name] = data;
-        public bool RemoveData(string name) => m_Data.Remove(name);
     }
 }
 
@@ -155,7 +130,6 @@ namespace GameFramework.Procedure
 {
     public interface IProcedureManager
     {
-        ProcedureBase CurrentProcedure { get; }
     }
 
     public abstract class ProcedureBase : FsmState<IProcedureManager> { }
@@ -163,7 +137,7 @@ namespace GameFramework.Procedure
 
 namespace GameFramework.Resource
 {
-    public enum LoadResourceStatus { Success, NotExist, NotReady, TypeError, AssetError }
+    public enum LoadResourceStatus { NotExist }
 
     public delegate void LoadAssetSuccessCallback(string assetName, object asset, float duration, object userData);
     public delegate void LoadAssetFailureCallback(string assetName, LoadResourceStatus status, string errorMessage, object userData);

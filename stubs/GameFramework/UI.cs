@@ -8,7 +8,6 @@ namespace UnityGameFramework.Runtime
 {
     public interface IUIGroup
     {
-        string Name { get; }
     }
 
     public sealed class UIComponent : GameFrameworkComponent
@@ -54,7 +53,6 @@ namespace UnityGameFramework.Runtime
                 return serialId;
             }
             UIForm form = instance.GetOrAddComponent<UIForm>();
-            form.SerialId = serialId;
             form.UIFormAssetName = uiFormAssetName;
             form.UIGroup = group;
             form.PauseCoveredUIForm = pauseCoveredUIForm;
@@ -71,15 +69,6 @@ namespace UnityGameFramework.Runtime
 
         public bool HasUIForm(string uiFormAssetName) => GetUIForm(uiFormAssetName) != null;
         public UIForm GetUIForm(string uiFormAssetName) => All().FirstOrDefault(f => f.UIFormAssetName == uiFormAssetName);
-        public UIForm GetUIForm(int serialId) => All().FirstOrDefault(f => f.SerialId == serialId);
-        public UIForm[] GetAllLoadedUIForms() => All().ToArray();
-
-        public void CloseUIForm(int serialId, object userData = null)
-        {
-            UIForm form = GetUIForm(serialId);
-            if (form == null) Log.Warning("UI form '{0}' is not open.", serialId);
-            else CloseUIForm(form, userData);
-        }
 
         public void CloseUIForm(UIForm uiForm, object userData = null)
         {
@@ -109,7 +98,6 @@ namespace UnityGameFramework.Runtime
             for (int i = 0; i < forms.Length; i++)
             {
                 UIForm f = forms[i];
-                f.DepthInUIGroup = forms.Length - i;
                 if (pause)
                 {
                     if (!f.Covered) { f.Covered = true; f.Logic.OnCover(); }
@@ -137,11 +125,9 @@ namespace UnityGameFramework.Runtime
 
     public sealed class UIForm : MonoBehaviour
     {
-        public int SerialId { get; internal set; }
         public string UIFormAssetName { get; internal set; }
         public UIFormLogic Logic { get; internal set; }
         public IUIGroup UIGroup { get; internal set; }
-        public int DepthInUIGroup { get; internal set; }
         public bool PauseCoveredUIForm { get; internal set; }
         internal bool Paused, Covered;
     }
@@ -153,7 +139,6 @@ namespace UnityGameFramework.Runtime
         public UIForm UIForm { get; internal set; }
         public string Name { get => gameObject.name; set => gameObject.name = value; }
         public bool Available { get; private set; }
-        public Transform CachedTransform => m_CachedTransform != null ? m_CachedTransform : (m_CachedTransform = transform);
 
         public bool Visible
         {

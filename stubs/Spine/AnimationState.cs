@@ -124,9 +124,6 @@ namespace Spine
     {
         public float ScaleX { get; set; } = 1;
         public float ScaleY { get; set; } = 1;
-        public float R { get; set; } = 1;
-        public float G { get; set; } = 1;
-        public float B { get; set; } = 1;
         public float A { get; set; } = 1;
         public string Skin { get; private set; }
         public void SetSkin(string skinName) => Skin = skinName;

@@ -11,7 +11,6 @@ namespace Spine.Unity
         public float timeScale = 1;
 
         public Spine.AnimationState AnimationState => state;
-        public Skeleton Skeleton => skeleton;
 
         void Update() => state.Update(Time.deltaTime * timeScale);
     }
@@ -19,11 +18,9 @@ namespace Spine.Unity
     public class SkeletonGraphic : UnityEngine.UI.MaskableGraphic
     {
         [NonSerialized] public Spine.AnimationState state = new Spine.AnimationState(new AnimationStateData());
-        [NonSerialized] public Skeleton skeleton = new Skeleton();
         public float timeScale = 1;
 
         public Spine.AnimationState AnimationState => state;
-        public Skeleton Skeleton => skeleton;
 
         void Update() => state.Update(Time.deltaTime * timeScale);
     }

@@ -24,10 +24,6 @@ namespace UnityEngine.Events
     {
         internal readonly List<PersistentCall> persistent = new List<PersistentCall>();
 
-        public int GetPersistentEventCount() => persistent.Count;
-        public string GetPersistentMethodName(int index) => persistent[index].method;
-        public Object GetPersistentTarget(int index) => persistent[index].target;
-
         internal void AddPersistentCall(GameObject target, string method, bool hasArg, object arg, Object argObject) =>
             persistent.Add(new PersistentCall { target = target, method = method, hasArg = hasArg, arg = arg, argObject = argObject });
 
@@ -109,8 +105,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { if (call != null) calls.Add(call); }
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
             InvokePersistent(null, null);
@@ -122,8 +116,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { if (call != null) calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0)
         {
             InvokePersistent(typeof(T0), arg0);

@@ -25,7 +25,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
         public string tag { get => m_Tag; set => m_Tag = value ?? "Untagged"; }
         public int layer { get; set; }
         public bool activeSelf => activeSelfField;
@@ -39,14 +38,6 @@ namespace UnityEngine
             Engine.Refresh(this);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (var root in Engine.Roots())
-                foreach (var go in Engine.PreOrder(root))
-                    if (go.m_Tag == tag && go.activeInHierarchy) return go;
-            return null;
-        }
-
         public T GetComponent<T>()
         {
             foreach (var c in components) if (c is T t) return t;
@@ -56,12 +47,6 @@ namespace UnityEngine
         {
             foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
             return null;
-        }
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (var c in components) if (c is T t) list.Add(t);
-            return list.ToArray();
         }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
@@ -117,7 +102,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => go.CompareTag(t);
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     }

@@ -23,14 +23,12 @@ namespace UnityEngine
             get => this is Component c ? c.gameObject.name : m_Name;
             set { if (this is Component c) c.gameObject.name = value; else m_Name = value ?? ""; }
         }
-        public int GetInstanceID() => instanceId;
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         static bool Alive(Object o) => o is not null && !o.destroyed;
         public static bool operator ==(Object a, Object b) =>
             ReferenceEquals(a, b) || (a is null ? !Alive(b) : b is null && !Alive(a));
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => Alive(o);
         public override bool Equals(object o) => o is Object ob ? this == ob : o is null && destroyed;
         public override int GetHashCode() => instanceId;
 
@@ -39,13 +37,11 @@ namespace UnityEngine
             if (obj is null || obj.destroyed) return;
             Engine.QueueDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (obj is not null) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) { if (target is GameObject g) g.dontDestroy = true; }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
         public static Object Instantiate(Object original) => Clone(original, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent);
 
         static Object Clone(Object original, Transform parent)
         {
@@ -156,8 +152,6 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
-
     public static class Debug
     {
         static void Write(string prefix, object message)
@@ -173,14 +167,7 @@ namespace UnityEngine
             return e.GetType().FullName + ": " + e.Message + (frame != null ? " " + frame : "");
         }
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
-        public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
         public static void LogWarning(object message) => Write("[Warning] ", message);
-        public static void LogWarning(object message, Object context) => Write("[Warning] ", message);
-        public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));
         public static void LogError(object message) => Write("[Error] ", message);
-        public static void LogError(object message, Object context) => Write("[Error] ", message);
-        public static void LogErrorFormat(string format, params object[] args) => Write("[Error] ", string.Format(format, args));
-        public static void LogException(Exception exception) => Write("[Error] ", exception);
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; } = Host.FrameTime;
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; internal set; }
         public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
 
@@ -46,27 +45,26 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> pendingDown = new HashSet<KeyCode>(), pendingUp = new HashSet<KeyCode>();
         internal static readonly Vector3 DefaultMouse = new Vector3(320, 568, 0);
 
         public static Vector3 mousePosition { get; internal set; } = DefaultMouse;
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetKey(KeyCode key) => held.Contains(key);
 
         internal static void QueueDown(KeyCode key) => pendingDown.Add(key);
         internal static void QueueUp(KeyCode key) => pendingUp.Add(key);
         internal static void BeginFrame()
         {
-            foreach (var k in pendingDown) { down.Add(k); held.Add(k); }
-            foreach (var k in pendingUp) { up.Add(k); held.Remove(k); }
+            foreach (var k in pendingDown) down.Add(k);
+            foreach (var k in pendingUp) up.Add(k);
             pendingDown.Clear(); pendingUp.Clear();
         }
         internal static void EndFrame() { down.Clear(); up.Clear(); }
         internal static void Reset()
         {
-            EndFrame(); held.Clear(); pendingDown.Clear(); pendingUp.Clear();
+            EndFrame(); pendingDown.Clear(); pendingUp.Clear();
             mousePosition = DefaultMouse;
         }
     }
@@ -79,15 +77,13 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
         static string dataPath;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static string productName => (Assembly.GetEntryAssembly() ?? typeof(Application).Assembly).GetName().Name;
         public static string persistentDataPath
         {
@@ -108,11 +104,7 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
-        public int value;
         public static int NameToLayer(string layerName) => layerName == null ? -1 : Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
 
     // The device bridge: every call is logged, nothing is returned.
@@ -121,13 +113,7 @@ namespace UnityEngine
         readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public void Call(string methodName, params object[] args) => Log(methodName, args);
-        public T Call<T>(string methodName, params object[] args) { Log(methodName, args); return default; }
         void Log(string method, object[] args) =>
             Debug.Log("[Device] " + className + "." + method + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a?.ToString() ?? "null")) + ")");
-    }
-
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className) { }
     }
 }

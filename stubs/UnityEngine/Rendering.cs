@@ -5,9 +5,7 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        [SerializeField] bool m_Orthographic = true;
         [SerializeField] float m_OrthographicSize = 5f;
-        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float aspect => (float)Screen.width / Screen.height;
 
@@ -61,9 +59,7 @@ namespace UnityEngine
     public sealed class SpriteRenderer : Renderer
     {
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] Color m_Color = Color.white;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
     }
 
     public sealed class TextMesh : Component
@@ -77,42 +73,24 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Material() { }
-        public Material(Material source) { name = source.name; }
-    }
-
-    public class Texture : Object
-    {
-        public int width { get; set; } = 100;
-        public int height { get; set; } = 100;
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
     public class Sprite : Object
     {
         public Rect rect { get; set; } = new Rect(0, 0, 100, 100);
-        public Texture2D texture { get; set; }
     }
 
     public class TextAsset : Object
     {
-        readonly byte[] data;
         public TextAsset() : this("") { }
-        public TextAsset(string text) { this.text = text ?? ""; data = Encoding.UTF8.GetBytes(this.text); }
-        internal TextAsset(byte[] bytes) { data = bytes; text = Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); }
+        public TextAsset(string text) { this.text = text ?? ""; }
+        internal TextAsset(byte[] bytes) { text = Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); }
         public string text { get; }
-        public byte[] bytes => data;
         public override string ToString() => text;
     }
 
     public class AudioClip : Object
     {
-        public float length { get; set; }
     }
 
     public static class RectTransformUtility

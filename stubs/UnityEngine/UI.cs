@@ -7,10 +7,8 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] Material m_Material;
-        [SerializeField] bool m_RaycastTarget = true;
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual Material material { get => m_Material; set => m_Material = value; }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public RectTransform rectTransform => transform as RectTransform;
     }
 
@@ -19,19 +17,14 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = "";
-        [SerializeField] int m_FontSize = 14;
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] Type m_Type;
         [SerializeField] float m_FillAmount = 1f;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Type type { get => m_Type; set => m_Type = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public void SetNativeSize()
         {
@@ -41,8 +34,6 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic
     {
-        [SerializeField] Texture m_Texture;
-        public Texture texture { get => m_Texture; set => m_Texture = value; }
     }
 
     public class Selectable : MonoBehaviour, INeedsRect
@@ -66,7 +57,6 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
         [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
-        public ToggleEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public bool isOn
         {
             get => m_IsOn;
@@ -80,16 +70,10 @@ namespace UnityEngine.UI
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
         public float value { get => m_Value; set => Set(value); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value);
-            set => Set(Mathf.Lerp(m_MinValue, m_MaxValue, value));
-        }
         void Set(float v)
         {
             v = Mathf.Clamp(v, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
@@ -104,12 +88,9 @@ namespace UnityEngine.UI
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
         [SerializeField] RectTransform m_Content;
-        [SerializeField] bool m_Horizontal = true, m_Vertical = true;
         [SerializeField] Vector2 m_NormalizedPosition = new Vector2(0, 1);
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         public RectTransform content { get => m_Content; set => m_Content = value; }
-        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public Vector2 normalizedPosition
         {
@@ -121,11 +102,6 @@ namespace UnityEngine.UI
                 m_NormalizedPosition = v;
                 if (gameObject != null && !gameObject.template) m_OnValueChanged.Invoke(v);
             }
-        }
-        public float horizontalNormalizedPosition
-        {
-            get => m_NormalizedPosition.x;
-            set => normalizedPosition = new Vector2(value, m_NormalizedPosition.y);
         }
         public float verticalNormalizedPosition
         {
