@@ -1,7 +1,7 @@
 // Stand-in for the game's API server: the program that starts it on the build info's ApiUrl.
 //
-// Usage: ApiServer [URL]
-//   URL defaults to the ApiUrl in BuildInfo.txt beside the program. It serves until the process is
+// Usage: ApiServer
+//   It listens on the ApiUrl in BuildInfo.txt beside the program and serves until the process is
 //   killed.
 
 using System;
@@ -13,22 +13,14 @@ namespace FenriNex.ApiServer
 {
     public static class Program
     {
-        public static int Main(string[] args)
+        public static int Main()
         {
-            string url;
-            if (args.Length > 0)
+            string path = Path.Combine(AppContext.BaseDirectory, "BuildInfo.txt");
+            string url = JsonNode.Parse(File.ReadAllText(path))?["ApiUrl"]?.GetValue<string>();
+            if (string.IsNullOrEmpty(url))
             {
-                url = args[0];
-            }
-            else
-            {
-                string path = Path.Combine(AppContext.BaseDirectory, "BuildInfo.txt");
-                url = JsonNode.Parse(File.ReadAllText(path))?["ApiUrl"]?.GetValue<string>();
-                if (string.IsNullOrEmpty(url))
-                {
-                    Console.Error.WriteLine("no ApiUrl in " + path);
-                    return 1;
-                }
+                Console.Error.WriteLine("no ApiUrl in " + path);
+                return 1;
             }
 
             using (Server server = Server.Start(url))

@@ -2,8 +2,8 @@
 //
 // Protocol: POST to the ApiUrl with a JSON body {"Action": "<name>", "UserId": "<id>", ...values};
 // every answer is HTTP 200 with {"Result": int, "Message": string, "ModelObject": object or null}.
-// Result 0 is success; Result 1 is a bad request (bad JSON, unknown action, a missing or wrong
-// value, an unknown GameLogId).
+// Result 0 is success; Result 1 is a bad request (bad JSON, unknown action, a missing value, an
+// unknown GameLogId).
 //
 // Rules of this stand-in:
 // - A user unknown so far is a new user: NickName "", HeadId 1, Star 0.
@@ -23,7 +23,6 @@
 
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -102,12 +101,9 @@ namespace FenriNex.ApiServer
         /// <summary>The URL (the ApiUrl prefix) this server listens on.</summary>
         public string Url { get; }
 
-        /// <summary>The clock for the period board (UTC). Tests may replace it.</summary>
-        public Func<DateTime> Clock { get; set; } = () => DateTime.UtcNow;
-
         Server(string url)
         {
-            Url = url.EndsWith("/") ? url : url + "/";
+            Url = url;
             m_Listener = new HttpListener();
             m_Listener.Prefixes.Add(Url);
             m_Listener.Start();
@@ -117,7 +113,6 @@ namespace FenriNex.ApiServer
         /// <summary>Starts listening at url, e.g. "http://127.0.0.1:18765/api/".</summary>
         public static Server Start(string url)
         {
-            if (string.IsNullOrEmpty(url)) throw new ArgumentException("url is empty", nameof(url));
             return new Server(url);
         }
 
@@ -154,9 +149,7 @@ namespace FenriNex.ApiServer
                 {
                     body = reader.ReadToEnd();
                 }
-                string answer = context.Request.HttpMethod == "POST"
-                    ? Handle(body)
-                    : Answer(1, "only POST is served", null);
+                string answer = Handle(body);
                 byte[] bytes = Encoding.UTF8.GetBytes(answer);
                 context.Response.StatusCode = 200;
                 // One request per connection, so that no client reuses a connection of a server
@@ -179,7 +172,7 @@ namespace FenriNex.ApiServer
             JsonObject request;
             try
             {
-                request = JsonNode.Parse(body ?? "") as JsonObject;
+                request = JsonNode.Parse(body) as JsonObject;
             }
             catch (JsonException)
             {
@@ -228,7 +221,6 @@ namespace FenriNex.ApiServer
             int? star = GetInt(request, "Star");
             string nickName = GetString(request, "NickName");
             int? headId = GetInt(request, "HeadId");
-            if (star < 0) throw new BadRequest("Star must not be negative");
 
             User user = GetUser(userId);
             if (star.HasValue) user.Star = star.Value;
@@ -240,8 +232,7 @@ namespace FenriNex.ApiServer
         JsonObject StartGame(string userId, JsonObject request)
         {
             int mode = RequireInt(request, "Mode");
-            if (mode != 1 && mode != 2) throw new BadRequest("Mode must be 1 (level) or 2 (endless)");
-            string level = GetString(request, "Level") ?? "";
+            string level = GetString(request, "Level");
 
             GetUser(userId);
             int id = m_NextGameLogId++;
@@ -255,8 +246,6 @@ namespace FenriNex.ApiServer
             int result = RequireInt(request, "Result");
             if (!m_GameLogs.TryGetValue(id, out GameLog log) || log.UserId != userId)
                 throw new BadRequest("unknown GameLogId: " + id);
-            if (result < 0) throw new BadRequest("Result must not be negative");
-            if (log.Mode == 1 && result > 5) throw new BadRequest("a level result is 0..5 stars");
 
             log.Result = result;
             int awardStar = 0;
@@ -264,7 +253,7 @@ namespace FenriNex.ApiServer
             {
                 long seq = m_NextSeq++;
                 EnterBoard(m_AllTime, userId, result, seq);
-                EnterBoard(CurrentPeriodBoard(Clock()), userId, result, seq);
+                EnterBoard(CurrentPeriodBoard(DateTime.UtcNow), userId, result, seq);
                 awardStar = Math.Min(3, result / 10);
             }
             return new JsonObject { ["AwardStar"] = awardStar };
@@ -273,13 +262,11 @@ namespace FenriNex.ApiServer
         JsonObject GetRank(string userId, JsonObject request)
         {
             int type = RequireInt(request, "Type");
-            int skip = GetInt(request, "Skip") ?? 0;
-            int take = GetInt(request, "Take") ?? 20;
-            if (type != 1 && type != 2) throw new BadRequest("Type must be 1 (current period) or 2 (all time)");
-            if (skip < 0 || take < 0) throw new BadRequest("Skip and Take must not be negative");
+            int skip = RequireInt(request, "Skip");
+            int take = RequireInt(request, "Take");
 
             GetUser(userId);
-            DateTime now = Clock();
+            DateTime now = DateTime.UtcNow;
             Dictionary<string, BoardEntry> period = CurrentPeriodBoard(now);
             Dictionary<string, BoardEntry> board = type == 1 ? period : m_AllTime;
             List<KeyValuePair<string, BoardEntry>> ordered = board
@@ -313,7 +300,7 @@ namespace FenriNex.ApiServer
             {
                 ["RankList"] = list,
                 ["MyRank"] = myRank,
-                ["LeftSeconds"] = Math.Max(0, leftSeconds),
+                ["LeftSeconds"] = leftSeconds,
             };
         }
 
@@ -389,38 +376,16 @@ namespace FenriNex.ApiServer
             return answer.ToJsonString(WriteOptions);
         }
 
-        /// <summary>A string value (a number is taken as its text); null when absent or null.</summary>
+        /// <summary>A string value; null when absent or null.</summary>
         static string GetString(JsonObject o, string name)
         {
-            JsonNode node = o[name];
-            if (node == null) return null;
-            if (node is JsonValue value)
-            {
-                switch (value.GetValueKind())
-                {
-                    case JsonValueKind.String: return value.GetValue<string>();
-                    case JsonValueKind.Number: return value.ToJsonString();
-                }
-            }
-            throw new BadRequest(name + " must be a string");
+            return o[name]?.GetValue<string>();
         }
 
-        /// <summary>An integer value (a numeric string is accepted too); null when absent or null.</summary>
+        /// <summary>An integer value; null when absent or null.</summary>
         static int? GetInt(JsonObject o, string name)
         {
-            JsonNode node = o[name];
-            if (node == null) return null;
-            if (node is JsonValue value)
-            {
-                JsonValueKind kind = value.GetValueKind();
-                if (kind == JsonValueKind.Number && value.TryGetValue(out int n)) return n;
-                if (kind == JsonValueKind.Number && value.TryGetValue(out double d)
-                    && d == Math.Floor(d) && d >= int.MinValue && d <= int.MaxValue) return (int)d;
-                if (kind == JsonValueKind.String
-                    && int.TryParse(value.GetValue<string>(), NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
-                    return n;
-            }
-            throw new BadRequest(name + " must be an integer");
+            return o[name]?.GetValue<int>();
         }
 
         static int RequireInt(JsonObject o, string name)
