@@ -6,7 +6,7 @@ namespace FenriNex
     /// <summary>
     /// 穿山甲横幅广告。
     /// </summary>
-    public class AdBanner_CSJ : IBannerAdListener, IBannerAdInteractionListener
+    public class AdBanner_CSJ : IBannerAdListener
     {
         private readonly AdBanner adBanner;
         private AdNative adNative;
@@ -53,18 +53,7 @@ namespace FenriNex
             Log.Info("AdBanner_CSJ OnBannerAdLoad");
             CloseBannerAdView();
             bannerAd = ad;
-            bannerAd.SetBannerInteractionListener(this);
             bannerAd.Show();
-        }
-
-        public void OnAdShow(int adType)
-        {
-            Log.Info("AdBanner_CSJ OnAdShow " + adType);
-        }
-
-        public void OnAdClicked(int adType)
-        {
-            Log.Info("AdBanner_CSJ OnAdClicked " + adType);
         }
     }
 }

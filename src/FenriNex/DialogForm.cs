@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityGameFramework.Runtime;
 
 namespace FenriNex
 {
@@ -20,15 +19,10 @@ namespace FenriNex
             base.OnOpen(userData);
 
             m_DialogParams = userData as DialogParams;
-            if (m_DialogParams == null)
-            {
-                Log.Warning("DialogParams is invalid.");
-                return;
-            }
 
             m_TitleText.text = m_DialogParams.Title;
             m_MessageText.text = m_DialogParams.Message;
-            if (m_ConfirmText != null && !string.IsNullOrEmpty(m_DialogParams.ConfirmText))
+            if (!string.IsNullOrEmpty(m_DialogParams.ConfirmText))
             {
                 m_ConfirmText.text = m_DialogParams.ConfirmText;
             }
@@ -41,9 +35,9 @@ namespace FenriNex
         {
             DialogParams dialogParams = m_DialogParams;
             Close();
-            if (dialogParams != null && dialogParams.OnClickConfirm != null)
+            if (dialogParams.OnClickConfirm != null)
             {
-                dialogParams.OnClickConfirm(dialogParams.UserData);
+                dialogParams.OnClickConfirm(null);
             }
         }
     }

@@ -31,10 +31,5 @@ namespace FenriNex
         /// 确认按钮回调。
         /// </summary>
         public Action<object> OnClickConfirm { get; set; }
-
-        /// <summary>
-        /// 用户自定义数据（传给回调）。
-        /// </summary>
-        public object UserData { get; set; }
     }
 }

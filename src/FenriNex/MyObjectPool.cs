@@ -61,11 +61,6 @@ namespace FenriNex
         /// </summary>
         public void Unspawn(string key, GameObject obj)
         {
-            if (obj == null)
-            {
-                return;
-            }
-
             obj.SetActive(false);
             obj.transform.SetParent(transform, false);
 
@@ -90,15 +85,11 @@ namespace FenriNex
                 return null;
             }
 
-            while (pool.Count > 0)
+            if (pool.Count > 0)
             {
                 GameObject obj = pool[pool.Count - 1];
                 pool.RemoveAt(pool.Count - 1);
-                // 跳过已销毁的物体。
-                if (obj != null)
-                {
-                    return obj;
-                }
+                return obj;
             }
 
             return null;

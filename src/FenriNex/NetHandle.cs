@@ -17,7 +17,7 @@ namespace FenriNex
         public static int GetAdParams(object userData, string adName)
         {
             JsonData body = NewBody("GetAdParams");
-            body["AdName"] = adName ?? "";
+            body["AdName"] = adName;
             return Send(body, userData);
         }
 
@@ -60,7 +60,7 @@ namespace FenriNex
         {
             JsonData body = NewBody("StartGame");
             body["Mode"] = mode;
-            body["Level"] = level ?? "";
+            body["Level"] = level;
             Send(body, tag);
         }
 
@@ -82,7 +82,7 @@ namespace FenriNex
         public static int parseApiData(byte[] bytes, out JsonData json)
         {
             json = null;
-            string text = bytes == null ? "" : Encoding.UTF8.GetString(bytes);
+            string text = Encoding.UTF8.GetString(bytes);
             try
             {
                 JsonData data = JsonMapper.ToObject(text);

@@ -1,4 +1,3 @@
-using UnityGameFramework.Runtime;
 using ProcedureOwner = GameFramework.Fsm.IFsm<GameFramework.Procedure.IProcedureManager>;
 
 namespace FenriNex
@@ -28,9 +27,6 @@ namespace FenriNex
                     GameEntry.UI.OpenUIForm(UIFormId.GameForm);
                     GameController.Instance.State2Init();
                     GameController.Instance.State2Start();
-                    break;
-                default:
-                    Log.Warning("Unknown scene id '{0}'.", sceneId.ToString());
                     break;
             }
         }

@@ -18,11 +18,6 @@ namespace FenriNex
         {
             LoadSprite(assetName, sprite =>
             {
-                if (image == null)
-                {
-                    return;
-                }
-
                 image.sprite = sprite;
                 if (onLoaded != null)
                 {
@@ -38,10 +33,7 @@ namespace FenriNex
         {
             LoadSprite(assetName, sprite =>
             {
-                if (spriteRenderer != null)
-                {
-                    spriteRenderer.sprite = sprite;
-                }
+                spriteRenderer.sprite = sprite;
             });
         }
 

@@ -46,7 +46,7 @@ namespace FenriNex
         public static bool IsMuted(this SoundComponent soundComponent, string soundGroupName)
         {
             ISoundGroup soundGroup = soundComponent.GetSoundGroup(soundGroupName);
-            return soundGroup != null && soundGroup.Mute;
+            return soundGroup.Mute;
         }
 
         /// <summary>
@@ -55,12 +55,6 @@ namespace FenriNex
         public static void Mute(this SoundComponent soundComponent, string soundGroupName, bool mute)
         {
             ISoundGroup soundGroup = soundComponent.GetSoundGroup(soundGroupName);
-            if (soundGroup == null)
-            {
-                Log.Warning("Sound group '{0}' is invalid.", soundGroupName);
-                return;
-            }
-
             soundGroup.Mute = mute;
             GameEntry.Setting.SetBool(string.Format(Constant.Setting.SoundGroupMuted, soundGroupName), mute);
             GameEntry.Setting.Save();

@@ -22,13 +22,7 @@ namespace FenriNex
         /// <returns>界面的序列编号；未打开时为空。</returns>
         public static int? OpenUIForm(this UIComponent uiComponent, int uiFormId, object userData = null)
         {
-            DRUIForm drUIForm = GameEntry.DataTable.GetDataTable<DRUIForm>()?.GetDataRow(uiFormId);
-            if (drUIForm == null)
-            {
-                Log.Warning("Can not load UI form '{0}' from data table.", uiFormId.ToString());
-                return null;
-            }
-
+            DRUIForm drUIForm = GameEntry.DataTable.GetDataTable<DRUIForm>().GetDataRow(uiFormId);
             string assetName = AssetUtility.GetUIFormAsset(drUIForm.AssetName);
             if (!drUIForm.AllowMultiInstance && uiComponent.HasUIForm(assetName))
             {

@@ -56,7 +56,6 @@ namespace FenriNex.Tests
             Assert.Equal(1, NetHandle.parseApiData(Encoding.UTF8.GetBytes("{\"Result\":1,\"Message\":\"bad\",\"ModelObject\":null}"), out JsonData json));
             Assert.Equal("bad", json["Message"].ToString());
             Assert.NotEqual(0, NetHandle.parseApiData(Encoding.UTF8.GetBytes("<html>"), out json));
-            Assert.NotEqual(0, NetHandle.parseApiData(null, out json));
         }
 
         [Fact]

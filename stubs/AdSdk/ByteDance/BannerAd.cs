@@ -7,7 +7,6 @@ namespace ByteDance.Union
     public sealed class BannerAd
     {
         private readonly AdSlot slot;
-        private IBannerAdInteractionListener interactionListener;
         private bool showing;
         private bool disposed;
 
@@ -16,17 +15,11 @@ namespace ByteDance.Union
             this.slot = slot;
         }
 
-        public void SetBannerInteractionListener(IBannerAdInteractionListener listener)
-        {
-            interactionListener = listener;
-        }
-
         public void Show()
         {
             if (disposed || showing) return;
             showing = true;
             Debug.Log(string.Format("[Ad] csj banner {0} shown {1}x{2}", slot.CodeId, slot.Width, slot.Height));
-            if (interactionListener != null) interactionListener.OnAdShow((int)AdSlotType.Banner);
         }
 
         public void Dispose()
@@ -35,7 +28,6 @@ namespace ByteDance.Union
             disposed = true;
             if (showing) Debug.Log("[Ad] csj banner " + slot.CodeId + " closed");
             showing = false;
-            interactionListener = null;
         }
     }
 }

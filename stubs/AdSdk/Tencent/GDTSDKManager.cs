@@ -5,8 +5,8 @@ namespace Tencent.GDT
 {
     public static class GDTSDKManager
     {
-        /// <summary>Set by Init; ads load only after it. Tests may clear it.</summary>
-        public static bool IsInited { get; set; }
+        /// <summary>Set by Init; ads load only after it.</summary>
+        public static bool IsInited { get; private set; }
 
         public static void Init(string appId)
         {
