@@ -85,9 +85,9 @@ namespace FenriNex
             AnimName = columnStrings[index++];
             PlayerGailv = int.Parse(columnStrings[index++]);
             EmyGailv = int.Parse(columnStrings[index++]);
-            OffsetX = float.Parse(columnStrings[index++]);
-            OffsetY = float.Parse(columnStrings[index++]);
-            Scale = float.Parse(columnStrings[index++]);
+            OffsetX = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            OffsetY = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            Scale = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
             IsLoop = bool.Parse(columnStrings[index++]);
             IsFullScreen = bool.Parse(columnStrings[index++]);
             return true;

@@ -69,8 +69,8 @@ namespace FenriNex
             RecoveryHP = int.Parse(columnStrings[index++]);
             FightBack = int.Parse(columnStrings[index++]);
             FullDamage = int.Parse(columnStrings[index++]);
-            KeepTime = float.Parse(columnStrings[index++]);
-            FrozenTime = float.Parse(columnStrings[index++]);
+            KeepTime = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            FrozenTime = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
             AttackNoDistance = bool.Parse(columnStrings[index++]);
             return true;
         }

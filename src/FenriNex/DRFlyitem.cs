@@ -68,9 +68,9 @@ namespace FenriNex
             AssetName = columnStrings[index++];
             AnimName = columnStrings[index++];
             UseRange = columnStrings[index++];
-            FlySpeed = float.Parse(columnStrings[index++]);
-            OffsetX = float.Parse(columnStrings[index++]);
-            OffsetY = float.Parse(columnStrings[index++]);
+            FlySpeed = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            OffsetX = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            OffsetY = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
             ToUserWeapon = int.Parse(columnStrings[index++]);
             return true;
         }

@@ -65,7 +65,7 @@ namespace FenriNex
             Weapon = int.Parse(columnStrings[index++]);
             AnimNO = int.Parse(columnStrings[index++]);
             PlaySound = int.Parse(columnStrings[index++]);
-            UseGailv = float.Parse(columnStrings[index++]);
+            UseGailv = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
             return true;
         }
     }

@@ -122,10 +122,10 @@ namespace FenriNex
             UseCount = int.Parse(columnStrings[index++]);
             EffectAnimShow = int.Parse(columnStrings[index++]);
             EffectSound = int.Parse(columnStrings[index++]);
-            InitGailv = float.Parse(columnStrings[index++]);
-            KeepTime = float.Parse(columnStrings[index++]);
-            PlayingPauseTime = float.Parse(columnStrings[index++]);
-            EffectStartWait = float.Parse(columnStrings[index++]);
+            InitGailv = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            KeepTime = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            PlayingPauseTime = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            EffectStartWait = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
             return true;
         }
     }

@@ -50,10 +50,10 @@ namespace FenriNex
             index++;
             m_Id = int.Parse(columnStrings[index++]);
             index++;
-            StartTime = float.Parse(columnStrings[index++]);
-            EndTime = float.Parse(columnStrings[index++]);
-            StartXishu = float.Parse(columnStrings[index++]);
-            EndXishu = float.Parse(columnStrings[index++]);
+            StartTime = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            EndTime = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            StartXishu = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
+            EndXishu = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
             return true;
         }
     }

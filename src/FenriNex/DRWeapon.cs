@@ -116,8 +116,7 @@ namespace FenriNex
             UseCount = int.Parse(columnStrings[index++]);
             UseRange = columnStrings[index++];
             AddDamageVal = int.Parse(columnStrings[index++]);
-            // float.Parse uses the current culture's decimal separator.
-            AddDistanceAtk = float.Parse(columnStrings[index++]);
+            AddDistanceAtk = float.Parse(columnStrings[index++], System.Globalization.CultureInfo.InvariantCulture);
             FallGailv = int.Parse(columnStrings[index++]);
             Flag1 = columnStrings[index++];
             FlyitemId1 = int.Parse(columnStrings[index++]);

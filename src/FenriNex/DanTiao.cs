@@ -193,16 +193,15 @@ namespace FenriNex
             timeCd -= Time.deltaTime;
 
 
-            // Enemy death is checked before player death, so if both reach zero in one frame the
-            // enemy's branch runs first.
+            // Enemy death is checked before player death, so if both reach zero in one frame only
+            // the enemy's branch runs.
             if (emyInfo.HP <= 0)
             {
                 Player.Instance.PlayEffectAnim("dantiaoWin", true, Player.Instance.transform.position);
                 EndDanTiao();
                 GameController.Instance.KillAllEnemys();
             }
-
-            if (Player.Instance.HP <= 0)
+            else if (Player.Instance.HP <= 0)
             {
                 EndDanTiao();
             }

@@ -86,7 +86,7 @@ namespace FenriNex
         {
             string[] splitValues = value.Split(',');
             // Same comma layout as ParseColor32, parsed as floats.
-            return new Color(float.Parse(splitValues[0]), float.Parse(splitValues[1]), float.Parse(splitValues[2]), float.Parse(splitValues[3]));
+            return new Color(float.Parse(splitValues[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[3], System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace FenriNex
         public static Quaternion ParseQuaternion(string value)
         {
             string[] splitValues = value.Split(',');
-            return new Quaternion(float.Parse(splitValues[0]), float.Parse(splitValues[1]), float.Parse(splitValues[2]), float.Parse(splitValues[3]));
+            return new Quaternion(float.Parse(splitValues[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[3], System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace FenriNex
         public static Rect ParseRect(string value)
         {
             string[] splitValues = value.Split(',');
-            return new Rect(float.Parse(splitValues[0]), float.Parse(splitValues[1]), float.Parse(splitValues[2]), float.Parse(splitValues[3]));
+            return new Rect(float.Parse(splitValues[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[3], System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace FenriNex
         {
             // Parts after the second are ignored.
             string[] splitValues = value.Split(',');
-            return new Vector2(float.Parse(splitValues[0]), float.Parse(splitValues[1]));
+            return new Vector2(float.Parse(splitValues[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[1], System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace FenriNex
         public static Vector3 ParseVector3(string value)
         {
             string[] splitValues = value.Split(',');
-            return new Vector3(float.Parse(splitValues[0]), float.Parse(splitValues[1]), float.Parse(splitValues[2]));
+            return new Vector3(float.Parse(splitValues[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[2], System.Globalization.CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace FenriNex
         public static Vector4 ParseVector4(string value)
         {
             string[] splitValues = value.Split(',');
-            return new Vector4(float.Parse(splitValues[0]), float.Parse(splitValues[1]), float.Parse(splitValues[2]), float.Parse(splitValues[3]));
+            return new Vector4(float.Parse(splitValues[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[3], System.Globalization.CultureInfo.InvariantCulture));
         }
 
         #region ????

@@ -93,7 +93,7 @@ namespace FenriNex
                 obj.transform.localPosition = new Vector3(0, Globe.PlayerHeadSizeH);
                 obj.transform.localScale = Vector3.one;
             }
-            else if (this.isEnemy_FlyItem)
+            if (this.isEnemy_FlyItem)
             {
                 this.isOwnFlyItem = true;
             }
@@ -871,9 +871,11 @@ namespace FenriNex
             }
             if (buffCfg.FullDamage > 0)
             {
+                // 换边的敌人会在两个列表间移动，先取副本
+                var emyLists = new[] { GameController.Instance.enemyList[0].ToArray(), GameController.Instance.enemyList[1].ToArray() };
                 for (int i = 0; i < 2; i++)
                 {
-                    foreach (var emy in GameController.Instance.enemyList[i])
+                    foreach (var emy in emyLists[i])
                     {
                         if (emy == this || emy.stateNow == STATE_DIE) continue;
                         emy.StateToInjured(buffCfg.FullDamage);

@@ -118,9 +118,10 @@ namespace FenriNex{
 
 		public void ZoomIn(float zoomNum,float lastSecond,System.Action onCompleteAction = null)
 		{
-			// Killing tweens on the transform does not stop earlier orthographic-size tweens on
-			// the camera, so they can overlap with this one.
+			// Earlier orthographic-size tweens on the camera are killed too, so a pending restore
+			// does not overlap with this one.
 			transform.DOKill ();
+			selfCamera.DOKill ();
 			// zoomNum is a fraction, so 0.2 gives 80% of the initial size. If lastSecond is 0 or
 			// less, the camera stays zoomed and onCompleteAction never runs.
 			float toOrthSize = initOrthSize * (1 - zoomNum);
@@ -154,6 +155,7 @@ namespace FenriNex{
 			// Completing the running tweens snaps the camera back to its resting position and
 			// rotation before a new shake starts, so shakes never accumulate an offset.
 			transform.DOKill(true);
+			selfCamera.DOKill ();
 			selfCamera.DOOrthoSize (initOrthSize*0.9f, 0.1f);
 			transform.DOShakePosition (shakeTime, new Vector3 (forceX, forceY), 20).OnComplete(()=>{
 				selfCamera.DOOrthoSize (initOrthSize, 0.05f);
@@ -174,6 +176,7 @@ namespace FenriNex{
 				forceZ *= -1;
 			}
 			transform.DOKill(true);
+			selfCamera.DOKill ();
 			selfCamera.DOOrthoSize (initOrthSize*0.9f, 0.1f);
 			DOTween.Sequence () 
 				.Append(transform.DORotate (new Vector3(0,0,rotateShakeForce), 0.1f))

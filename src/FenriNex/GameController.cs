@@ -60,6 +60,7 @@ namespace FenriNex
         /// </summary>
         public DRBattleLevel LevelRoundCfg { get; private set; }
         float curEmyBornTime = 0;
+        int emyLoadingCount = 0;
 
         internal bool isDanTiao;
 
@@ -135,9 +136,10 @@ namespace FenriNex
 
             Player.Instance.StateToInit();
 
-            // The starting points are set after the revival data is read, so the points restored
-            // from that data are replaced here.
-            curPointGet = initPoint;
+            // The starting points are set only without revival data, so the points restored
+            // from that data are kept.
+            if (curFb == null)
+                curPointGet = initPoint;
             curPointRound = 0;
             InitRound();
 
@@ -343,9 +345,9 @@ namespace FenriNex
 
             if (IsModeLevel)
             {
-                // A round only ends when every scheduled spawn has happened and both sides of the
-                // screen are empty. Any enemy left alive blocks the switch.
-                if (EmyBornTimeList.Count == 0 && enemyList[0].Count == 0 && enemyList[1].Count == 0)//生成完并且场上没有敌人，进行下一局
+                // A round only ends when every scheduled spawn has happened and loaded and both
+                // sides of the screen are empty. Any enemy left alive blocks the switch.
+                if (EmyBornTimeList.Count == 0 && emyLoadingCount == 0 && enemyList[0].Count == 0 && enemyList[1].Count == 0)//生成完并且场上没有敌人，进行下一局
                 {
                     State2SwitchRound(curRoundNO + 1);
                 }
@@ -416,7 +418,7 @@ namespace FenriNex
             foreach (var item in items)
             {
                 string[] item2 = item.Split('@');
-                float btNum = System.Convert.ToSingle(item2[0]);
+                float btNum = System.Convert.ToSingle(item2[0], System.Globalization.CultureInfo.InvariantCulture);
                 var enemys = item2[1].Split(',');
                 foreach (var emy in enemys)
                 {
@@ -473,8 +475,10 @@ namespace FenriNex
                         var curEmyId = EmyBornTimeList[0].EnemyId;
                         EmyBornTimeList.RemoveAt(0);
                         DREnemy enemyCfg = GameEntry.DataTable.GetEnemyCfg(curEmyId);
+                        emyLoadingCount++;
                         GameEntry.MyObjectPool.Spawn_Async(enemyCfg.AssetName, AssetUtility.GetEntityAsset(enemyCfg.AssetName), (GameObject obj, bool isFirst) =>
                         {
+                            emyLoadingCount--;
                             Enemy emy = obj.GetOrAddComponent<Enemy>();
                             emy.InitData(enemyCfg);
                             enemyList[emy.isRightPos ? 1 : 0].Add(emy);

@@ -140,6 +140,7 @@ namespace FenriNex
                     }
                     else
                     {
+                        atk_bgs[i].SetActive(true);
                         float dis = Mathf.Abs(emy.transform.position.x - transform.position.x);
                         float rectW;
                         if (dis <= Globe.DistancePlayerAttack)

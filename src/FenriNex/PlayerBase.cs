@@ -236,7 +236,7 @@ namespace FenriNex
                 if (sameBuff != null)
                 {
                     if (sameBuff.KeepTime - sameBuff.AliveTime < buff.KeepTime)
-                        sameBuff.KeepTime = buff.KeepTime;
+                        sameBuff.KeepTime = sameBuff.AliveTime + buff.KeepTime;
                     if (sameBuff.LeftUseCount < buff.LeftUseCount)
                         sameBuff.LeftUseCount = buff.LeftUseCount;
                     if (buff.BuffType == FightEffectType.AttackForce)

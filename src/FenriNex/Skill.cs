@@ -69,7 +69,7 @@ namespace FenriNex
                 var effct = new FightEffectList()
                 {
                     EftId = Convert.ToInt32(effect_Single[0]),
-                    EftVal = effect_Single.Length <= 1 ? 0 : Convert.ToSingle(effect_Single[1])
+                    EftVal = effect_Single.Length <= 1 ? 0 : Convert.ToSingle(effect_Single[1], System.Globalization.CultureInfo.InvariantCulture)
                 };
                 EftList.Add(effct);
             }
@@ -80,7 +80,7 @@ namespace FenriNex
                 // a level past the list adds nothing.
                 var lvUpList = SkillCfg.LvUpEftVal.Split(',');
                 if (lvUpList.Length >= skillLv)
-                    val = Convert.ToSingle(lvUpList[skillLv - 1]);
+                    val = Convert.ToSingle(lvUpList[skillLv - 1], System.Globalization.CultureInfo.InvariantCulture);
             }
             Gailv = SkillCfg.InitGailv;
             UseCount = SkillCfg.UseCount;

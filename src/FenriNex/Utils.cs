@@ -75,7 +75,7 @@ namespace FenriNex
 		public static Coroutine DelayAction_ByCo(this MonoBehaviour target, Action action, float delayTime = 0)
 		{
 			// On an inactive object nothing starts and the action never runs.
-			if (!target.gameObject.activeSelf)
+			if (!target.gameObject.activeInHierarchy)
 				return null;
 
 			return target.StartCoroutine(DelayAction_ByCo2(action, delayTime));
@@ -166,8 +166,8 @@ namespace FenriNex
 
 		public static void DestroyAllChildren(Transform trans, bool includeSelf = false)
 		{
-			// Lists the root too, and skips inactive objects.
-			var lis = trans.GetComponentsInChildren<Transform>();
+			// Lists the root too, and inactive objects.
+			var lis = trans.GetComponentsInChildren<Transform>(true);
 			for (int i = 0; i < lis.Length; i++)
 			{
 				var item = lis[i];
@@ -247,8 +247,7 @@ namespace FenriNex
 			var reses = res.Split(split);
 			for (int i = 0; i < reses.Length; i++)
 			{
-				// Parsing follows the current culture's decimal separator.
-				list.Add(Convert.ToSingle(reses[i]));
+				list.Add(Convert.ToSingle(reses[i], System.Globalization.CultureInfo.InvariantCulture));
 			}
 			return list;
 		}
@@ -287,15 +286,18 @@ namespace FenriNex
 
 		public static float ToFloat(this string source)
 		{
-			return Convert.ToSingle(source);
+			return Convert.ToSingle(source, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
-		/// Drops the dots and reads the rest as one number: "1.2.3" gives 123.
+		/// Two digits for each part after the first: "1.2.3" gives 10203.
 		/// </summary>
 		public static int ToVersionCode(this string source)
 		{
-			return Convert.ToInt32(source.Replace(".", ""));
+			int code = 0;
+			foreach (string part in source.Split('.'))
+				code = code * 100 + Convert.ToInt32(part);
+			return code;
 		}
 
 		public static int ToInt(this JsonData source)
@@ -382,7 +384,7 @@ namespace FenriNex
 			{
 				if (pa.UseGailv != 0) //触发概率 为 0,则跳过
 				{
-					if (random < pa.UseGailv)
+					if (random <= pa.UseGailv)
 					{
 						return pa;
 					}
@@ -410,7 +412,7 @@ namespace FenriNex
 				int val = isPlayer ? item.PlayerGailv : item.EmyGailv;
 				if (val != 0)//触发概率 为 0,则跳过
 				{
-					if (random < val)
+					if (random <= val)
 					{
 						return item;
 					}

@@ -38,8 +38,9 @@ namespace FenriNex
         /// <param name="player">玩家类</param>
         public void AddToTarget(Player player)
         {
-            // Replaces the equipped weapon directly; the previous weapon's OnClose is not run
-            // here.
+            // The previous weapon's OnClose runs first, so its reach does not outlast it.
+            if (player.weaponEquip != null)
+                player.weaponEquip.OnClose();
             player.weaponEquip = null;
             player.weaponEquip = this;
             // Each PickWeapon skill with effect 11 adds its UseCount to this weapon's remaining

@@ -107,7 +107,7 @@ namespace FenriNex.Tests
             Assert.Empty(Utils.String2IntList(null, ','));
             Assert.Equal("1,2,3", Utils.IntList2String(new List<int> { 1, 2, 3 }, ','));
             Assert.Equal("", Utils.IntArr2String(new int[0], ','));
-            Assert.Equal(123, "1.2.3".ToVersionCode());
+            Assert.Equal(10203, "1.2.3".ToVersionCode());
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Utils.Md5("abc"));
             Assert.Equal(0, Utils.GetRandomIndex(new[] { 0, 0 }));
             Assert.Equal(2, Utils.GetRandomIndex(new[] { 0, 0, 5 }));
