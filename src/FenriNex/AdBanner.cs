@@ -119,7 +119,8 @@ namespace FenriNex
             {
                 JsonData json;
                 NetHandle.parseApiData(ne.GetWebResponseBytes(), out json);
-                // A nonzero Result or an empty AdList leaves the old settings and shows nothing.
+                // A nonzero Result or an empty AdList leaves the old settings and shows nothing;
+                // the banner goes back to idle, so the next show asks again.
                 if (Utils.ToInt(json["Result"]) == 0 && json["ModelObject"]["AdList"].Count > 0)
                 {
                     adPlayId = Utils.ToInt(json["ModelObject"]["AdPlayId"]);
@@ -137,6 +138,8 @@ namespace FenriNex
                     stateNow = 0;
                     LoadAndShowBanner();
                 }
+                else
+                    stateNow = 0;
             }
         }
 
@@ -145,6 +148,8 @@ namespace FenriNex
             WebRequestFailureEventArgs ne = (WebRequestFailureEventArgs)e;
 
             Log.Warning("api request error=> '{0}'.", ne.ErrorMessage);
+            // A failed params request leaves the banner idle, so the next show asks again.
+            if (ne.UserData == this) stateNow = 0;
         }
 
         #endregion

@@ -121,6 +121,9 @@ namespace FenriNex
             WebRequestFailureEventArgs ne = (WebRequestFailureEventArgs)e;
 
             Log.Warning("api request error=> '{0}'.", ne.ErrorMessage);
+            if (ne.UserData != this) return;
+            Utils.ShowMsg("视频获取失败，请稍后再试", 1f);
+            OnCloseAd(false);
         }
 
         #endregion

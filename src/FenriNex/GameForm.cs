@@ -244,13 +244,14 @@ namespace FenriNex
 
         public void Resume()
         {
-            // Guarded so the framework is not resumed when it is not paused, since OnResume calls
-            // this whenever the form comes back.
+            // Guarded so the framework is not resumed, nor the pause page ended, when it is not
+            // paused, since OnResume calls this whenever the form comes back.
             if (GameEntry.Base.IsGamePaused)
+            {
                 GameEntry.Base.ResumeGame();
+                DataLog.Instance.PageEnd(PageId.GamePause);
+            }
             transPause.gameObject.SetActive(false);
-
-            DataLog.Instance.PageEnd(PageId.GamePause);
         }
 
         protected override void OnResume()

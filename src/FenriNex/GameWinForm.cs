@@ -86,6 +86,11 @@ namespace FenriNex
                 Double.SetActive(false);
                 Extra.SetActive(true);
             }
+            else
+            {
+                Double.SetActive(true);
+                Extra.SetActive(false);
+            }
 
             if (m_Data.starAppend <= 0)
             {

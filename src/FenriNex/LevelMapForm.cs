@@ -52,10 +52,11 @@ namespace FenriNex
         private EventComponent m_EventComponent;
         private void Awake()
         {
+            mapHeight = scrollContentTrans.rect.height;
             scrollContentTrans.localPosition = new Vector3(0, mapHeight - Screen.height);
             // A loop count of -1 with Yoyo pulses the start button between its current scale and
-            // 1.2 forever.
-            DOTween.Sequence().Append(startBtn.DOScale(1.2f, 1f).SetEase(Ease.Linear)).SetLoops(-1, LoopType.Yoyo);
+            // 1.2 forever, until the form is destroyed.
+            DOTween.Sequence().Append(startBtn.DOScale(1.2f, 1f).SetEase(Ease.Linear)).SetLoops(-1, LoopType.Yoyo).SetTarget(startBtn);
             DataLog.Instance.PageBegin(PageId.LevelMap);
         }
         // Start is called before the first frame update
@@ -118,8 +119,9 @@ namespace FenriNex
                     else if (allLv == CurrentLevel)
                     {
                         // The current level is lit and clickable, and the fight marker sits 65
-                        // units above it.
+                        // units above it. It is not passed yet.
                         moveTarget = currLv;
+                        isPassAll = false;
                         Transform slotLight = currLv.Find("slotLight");
                         slotLight.gameObject.SetActive(true);
                         currLv.Find("num").GetComponent<Text>().text = allLv.ToString();
@@ -334,8 +336,9 @@ namespace FenriNex
 
         private void OnDestroy()
         {
-            // Pairs with PageBegin in Awake.
+            // Pairs with PageBegin and the pulse in Awake.
             DataLog.Instance.PageEnd(PageId.LevelMap);
+            startBtn.DOKill();
         }
 
     }

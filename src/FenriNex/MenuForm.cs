@@ -206,8 +206,8 @@ namespace FenriNex
                 return;
             }
             JsonData res;
-            // A return value of 0 means the data parsed. Otherwise showInfo runs with the name
-            // still empty and requests the info again.
+            // A return value of 0 means the data parsed, and showInfo fills in the name. Otherwise
+            // the info is asked for again only when the menu opens next.
             if (NetHandle.parseApiData(ne.GetWebResponseBytes(), out res) == 0)
             {
                 string reg_nickStr = res["ModelObject"]["NickName"].ToString();
@@ -219,8 +219,8 @@ namespace FenriNex
                 }
                 SettingUtility.SetNickName(reg_nickStr, false);
                 SettingUtility.SetHeadId(Utils.ToInt(res["ModelObject"]["HeadId"]), false);
+                showInfo();
             }
-            showInfo();
 
         }
         private void OnWebRequestFailure(object sender, GameEventArgs e)

@@ -30,6 +30,11 @@ namespace FenriNex
         /// </summary>
         private int[] doneNumArr = new int[2];
         /// <summary>
+        /// A first page is on its way for the board, indexed by rankType; showing the board again
+        /// does not ask for it twice.
+        /// </summary>
+        private bool[] loadingFirstArr = new bool[2];
+        /// <summary>
         /// Page size for each leaderboard request.
         /// </summary>
         private const int takeNum = 10;
@@ -53,8 +58,11 @@ namespace FenriNex
             GameEntry.Event.Unsubscribe(WebRequestFailureEventArgs.EventId, OnWebRequestFailure);
             base.OnClose(isShutdown, userData);
 
-            // Reset so that reopening rebuilds both boards from the first page.
+            // Reset so that reopening rebuilds both boards from the first page. Replies still on
+            // their way are no longer received.
             doneNumArr[0] = doneNumArr[1] = 0;
+            loadingFirstArr[0] = loadingFirstArr[1] = false;
+            isLoadingNext = false;
             btn1Text.text = "";
             for (int i = 0; i < 2; i++)
             {
@@ -70,8 +78,9 @@ namespace FenriNex
          {
             this.rankType = rankType;
 
-            if (doneNumArr[rankType] == 0)
+            if (doneNumArr[rankType] == 0 && !loadingFirstArr[rankType])
             {
+                loadingFirstArr[rankType] = true;
                 // The tag "ShowRank0"/"ShowRank1" comes back as UserData to mark the board, and
                 // the server board id is rankType + 1.
                 NetHandle.GetRank("ShowRank" + rankType, rankType + 1, 0, takeNum);
@@ -148,6 +157,7 @@ namespace FenriNex
             // been loaded for it, showing it again requests the first page again.
             if (opType == "ShowRank0")
             {
+                loadingFirstArr[0] = false;
                 if(rankType != 0)
                 {
                     isLoadingNext = false;
@@ -156,11 +166,17 @@ namespace FenriNex
             }
             else if (opType == "ShowRank1")
             {
+                loadingFirstArr[1] = false;
                 if (rankType != 1)
                 {
                     isLoadingNext = false;
                     return;
                 }
+            }
+            else
+            {
+                // Other requests' replies are not rank data.
+                return;
             }
 
             JsonData res;            
@@ -233,6 +249,12 @@ namespace FenriNex
             WebRequestFailureEventArgs ne = (WebRequestFailureEventArgs)e;
 
             Log.Warning("api request error=> '{0}'.", ne.ErrorMessage);
+            // A failed rank request can be sent again: by showing the board, or at the bottom.
+            if (ne.UserData != null && ne.UserData.ToString().StartsWith("ShowRank"))
+            {
+                loadingFirstArr[ne.UserData.ToString() == "ShowRank0" ? 0 : 1] = false;
+                isLoadingNext = false;
+            }
         }
     }
 }
