@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -96,6 +97,23 @@ namespace FenriNex.Tests
         }
 
         [Fact]
+        public void TablesAndListsReadDotDecimalsOnADeviceWithCommaDecimals()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using var game = new Game(settings: "{\"Setting.NickName\":\"阿狼\"}");
+                Assert.Equal(0.5f, GameEntry.DataTable.GetWeaponCfg(1).AddDistanceAtk);
+                Assert.Equal(new List<float> { 1.5f, 2f }, Utils.String2FloatList("1.5,2", ','));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ParsersAndHelpers()
         {
             Assert.Equal(new Color32(1, 2, 3, 4), DataTableExtension.ParseColor32("1,2,3,4"));
@@ -123,6 +141,12 @@ namespace FenriNex.Tests
             deep.parent.SetParent(root);
             Assert.Same(deep, root.FindChild_ByLoop("deep"));
             Assert.Null(root.FindChild_ByLoop("none"));
+            var hidden = new GameObject("hidden");
+            hidden.SetActive(false);
+            hidden.transform.SetParent(root);
+            Utils.DestroyAllChildren(root);
+            UnityEngine.Headless.Host.Step();
+            Assert.True(hidden == null && deep == null && root != null);
         }
     }
 }

@@ -57,12 +57,11 @@ namespace FenriNex.Tests
             Assert.True(done());
         }
 
-        /// <summary>The API server stand-in on the address that the build info names.</summary>
-        public static ApiServer.Server StartServer()
-        {
-            string buildInfo = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets/GameMain/Configs/BuildInfo.txt"));
-            return ApiServer.Server.Start(JsonMapper.ToObject(buildInfo)["ApiUrl"].ToString());
-        }
+        /// <summary>The address that the build info names for the API server.</summary>
+        public static string ApiUrl => JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets/GameMain/Configs/BuildInfo.txt")))["ApiUrl"].ToString();
+
+        /// <summary>The API server stand-in on that address.</summary>
+        public static ApiServer.Server StartServer() => ApiServer.Server.Start(ApiUrl);
 
         public void Dispose()
         {

@@ -57,6 +57,10 @@ namespace FenriNex.Tests
             game.Wait(0.5f);
             Assert.Equal("skin5", Player.Instance.anim.skeleton.Skin);
             Assert.Contains("tips \"第1/2回合\"", game.Show());
+            // The attack ring, hidden while no enemy is near, shows for the first one in reach.
+            Until(() => InReach(true));
+            Host.Step();
+            Assert.True(Player.Instance.atk_bgs[1].activeSelf);
             // Level 6 opens with a line of four: the fourth kill in a row shows the combo count.
             Fight(() => GameController.Instance.scoreKill == 4);
             game.Wait(0.1f);
@@ -116,6 +120,26 @@ namespace FenriNex.Tests
             game.Click("GameLoseForm/btnBack");
             game.Wait(0.5f);
             Assert.StartsWith("LevelMapForm", game.Show());
+        }
+
+        [Fact]
+        public void ARevivedFightKeepsThePointsOfTheRoundsBefore()
+        {
+            using var server = Game.StartServer();
+            using var game = new Game(settings: Profile(",\"Setting.Storys\":\"1\""));
+            ToMap(game);
+            game.Click("LevelMapForm/btnStart");
+            game.Wait(0.5f);
+            // Three hits taken in round 1 cost three of its points.
+            Until(() => Player.Instance.HP == 2, 100);
+            Fight(() => GameController.Instance.curRoundNO == 2);
+            Until(() => IsOpen("GameLoseForm"), 100);
+            game.Click("GameLoseForm/btnFuhuo");
+            game.Wait(0.5f);
+            Fight(() => IsOpen("GameWinForm"));
+            game.Wait(1f);
+            // The 17 points banked before the death count toward the stars.
+            Assert.Contains("starDesc \"关卡评价：4颗星\"", game.Show());
         }
 
         [Fact]
@@ -260,6 +284,10 @@ namespace FenriNex.Tests
                 game.Click("LevelMapForm/btnBack");
                 game.Wait(0.5f);
                 Assert.StartsWith("MenuForm", game.Show());
+                // The last level on the map is the current one, not yet passed.
+                ToMap(game);
+                game.Click("LevelMapForm/btnStart");
+                Assert.Equal(12, SettingUtility.GetLevelFighting());
             }
         }
 

@@ -1,4 +1,8 @@
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Headless;
 using UnityEngine.UI;
@@ -26,6 +30,35 @@ namespace FenriNex.Tests
             Assert.StartsWith("MenuForm", game.Show());
             Assert.Equal("", SettingUtility.GetNickName());
             Assert.Contains("api request error=> 'Connection refused", game.Log);
+            Assert.False(IsOpen("CreateForm"));
+        }
+
+        [Fact]
+        public void FirstRunAsksForTheUserInfoOnceWhenTheServerAnswersAnError()
+        {
+            int asked = 0;
+            using var listener = new HttpListener();
+            listener.Prefixes.Add(Game.ApiUrl);
+            listener.Start();
+            Task.Run(() =>
+            {
+                byte[] error = Encoding.UTF8.GetBytes("{\"Result\":1,\"Message\":\"busy\",\"ModelObject\":null}");
+                try
+                {
+                    while (true)
+                    {
+                        var context = listener.GetContext();
+                        Interlocked.Increment(ref asked);
+                        context.Response.OutputStream.Write(error);
+                        context.Response.Close();
+                    }
+                }
+                catch (System.Exception) { }
+            });
+            using var game = new Game();
+            game.Wait(1f);
+            Assert.Equal(1, asked);
+            Assert.Equal("", SettingUtility.GetNickName());
             Assert.False(IsOpen("CreateForm"));
         }
 
@@ -118,13 +151,17 @@ namespace FenriNex.Tests
                 server.Handle("{\"Action\":\"SaveGameResult\"," + user + ",\"GameLogId\":" + i + ",\"Result\":" + (i * 10) + "}");
             }
             using var game = new Game(settings: Returning);
-            game.Click("MenuForm/btnPaiHang");
+            Assert.True(Host.Click("MenuForm/btnPaiHang"));
+            Assert.True(Host.Click("RankForm/btn1"));   // the same board again before its first page is back
             game.Wait(0.2f);
             string screen = game.Show();
             Assert.Contains("nickName \"玩家14\"\n        Point \"140\"", screen);
             Assert.Equal(10, screen.Split('\n').Count(a => a.Trim() == "rankItem"));
             Assert.Contains("rank1 \"-\"", screen);
             Assert.Matches("time \"距离下次刷新：\\d+小时\\d+分钟\"", screen);
+            NetHandle.GetUseInfo("info");   // another request's answer is no rank data
+            game.Wait(0.2f);
+            Assert.DoesNotContain("KeyNotFoundException", game.Log);
 
             var form = GameEntry.UI.GetUIForm(Form("RankForm"));
             form.transform.Find("scroll1").GetComponent<ScrollRect>().verticalNormalizedPosition = 0;

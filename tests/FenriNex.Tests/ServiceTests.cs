@@ -4,6 +4,7 @@ using System.Text;
 using GameFramework.Event;
 using LitJson;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityGameFramework.Runtime;
 using Xunit;
 
@@ -65,6 +66,17 @@ namespace FenriNex.Tests
             game.Click("MenuForm/btnPaiHang");
             game.Wait(0.1f);
             Assert.Equal(new[] { "ShowRank0 failed" }, answers);
+            var scroll = GameEntry.UI.GetUIForm(AssetUtility.GetUIFormAsset("RankForm")).transform.Find("scroll1").GetComponent<ScrollRect>();
+            scroll.verticalNormalizedPosition = 0;   // the bottom asks for a page, which fails too
+            game.Wait(0.1f);
+            using (Game.StartServer())
+            {
+                scroll.verticalNormalizedPosition = 1;
+                scroll.verticalNormalizedPosition = 0;   // with the server back the bottom asks again
+                game.Wait(0.1f);
+            }
+            Assert.Equal(3, answers.Count);
+            Assert.StartsWith("ShowRank0 {", answers[2]);
             Assert.Contains("api request error=> 'Connection refused", game.Log);
             game.Click("RankForm/btnClose");
             Assert.StartsWith("MenuForm", game.Show());
@@ -74,21 +86,27 @@ namespace FenriNex.Tests
         [Fact]
         public void AdsInitAtLaunchAndPlayWithTheServersParameters()
         {
-            using var server = Game.StartServer();
             using var game = new Game(settings: Returning);
             Assert.Contains("[Ad] ylh sdk init", game.Log);
 
             var banner = new GameObject("banner").AddComponent<AdBanner>();
             banner.AdName = "banner2";
+            var results = new List<string>();
+            void Play(string adName) => new AdRewardVideo().LoadAndPlay(Globe.UserId, adName, r => results.Add(adName + " " + r));
             game.Wait(0.1f);
+            // With the server down the banner shows nothing and the video calls back unearned.
+            banner.LoadAndShowBanner();
+            Play("reward1");
+            game.Wait(0.1f);
+            Assert.Equal(new[] { "reward1 False" }, results);
+
+            using var server = Game.StartServer();
             banner.LoadAndShowBanner();
             game.Wait(0.1f);
             Assert.Contains("[Ad] csj banner 945000001 shown 600x90", game.Log);
             banner.CloseBannerAdView();
             Assert.Contains("[Ad] csj banner 945000001 closed", game.Log);
 
-            var results = new List<string>();
-            void Play(string adName) => new AdRewardVideo().LoadAndPlay(Globe.UserId, adName, r => results.Add(adName + " " + r));
             try
             {
                 Tencent.GDT.RewardVideoAd.WatchedToEnd = false;
@@ -107,7 +125,7 @@ namespace FenriNex.Tests
             {
                 Tencent.GDT.RewardVideoAd.WatchedToEnd = ByteDance.Union.RewardVideoAd.WatchedToEnd = false;
             }
-            Assert.Equal(new[] { "reward1 False", "reward1 True", "reward2 True", "nothing False" }, results);
+            Assert.Equal(new[] { "reward1 False", "reward1 False", "reward1 True", "reward2 True", "nothing False" }, results);
         }
 
         [Fact]

@@ -72,6 +72,13 @@ namespace FenriNex.Tests
             Assert.Equal(x, Hero.transform.position.x);
             Assert.Null(Hero.weaponEquip);
             Assert.Equal(Globe.DistancePlayerAttack, Hero.disAttak);
+
+            // A sword taken while the knives are still held ends their reach.
+            new WeaponEquip(GameEntry.DataTable.GetWeaponCfg(2)).AddToTarget(Hero);
+            Host.Step();
+            new WeaponEquip(GameEntry.DataTable.GetWeaponCfg(1)).AddToTarget(Hero);
+            Host.Step();
+            Assert.Equal(Globe.DistancePlayerAttack + 0.5f, Hero.disAttak);
         }
 
         static FlyItem Thrown()
@@ -128,6 +135,9 @@ namespace FenriNex.Tests
 
             Strike(8);    // shield: two hits
             var shield = Hero.BuffList.OfType<BuffShield>().Single();
+            Hero.AddAndStartBuff(new BuffShield(10, 2));   // a second shield: ten seconds from now
+            Assert.Equal(10f, shield.KeepTime - shield.AliveTime, 3);
+            Assert.Single(Hero.BuffList.OfType<BuffShield>());
             var other = Foe(1);
             Strike(9);    // freeze: the others' time runs at a fifth
             Host.Wait(0.5f);
@@ -140,10 +150,14 @@ namespace FenriNex.Tests
             other = Foe(1);
             Until(() => other.HP == 0);
             Assert.Equal(5, Hero.HP);
-            Until(() => Foe(2) != null);
+            Until(() => Foe(2) != null && Foe(14) != null);
             other = Foe(2);
-            Strike(13);   // damage to every other enemy
+            var switcher = Foe(14);
+            Strike(13);   // damage to every other enemy: the side switcher's one hit sends it over
             Assert.Equal(0, other.HP);
+            Assert.Equal(2, switcher.HP);
+            Assert.False(switcher.isRightPos);
+            Assert.DoesNotContain("Collection was modified", game.Log);
         }
     }
 }
