@@ -20,13 +20,13 @@ namespace FenriNex
 
         /// <summary>
         /// The button pulse is built once in Awake and loops forever (-1 loops, yo-yo between the
-        /// base scale and 1.2).
+        /// base scale and 1.2); the sequence targets the button, so Fuhuo's DOKill stops it.
         /// </summary>
         private void Awake()
         {
             var s = DOTween.Sequence()
                 .Append(btnFuhuo.DOScale(1.2f, 1f).SetEase(Ease.Linear))
-                .SetLoops(-1,LoopType.Yoyo);
+                .SetLoops(-1,LoopType.Yoyo).SetTarget(btnFuhuo);
         }
 
         protected override void OnOpen(object userData)
