@@ -7,7 +7,7 @@ using Xunit;
 
 namespace FenriNex.Tests
 {
-    /// <summary>Jobs 15 and 20: the player's data, the tables and the helpers.</summary>
+    /// <summary>The player's data, the tables and the helpers.</summary>
     public class DataTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using static FenriNex.Tests.Game;
 
 namespace FenriNex.Tests
 {
-    /// <summary>Jobs 7 to 9 and the skill-slot unlock of job 12: the level map, a level's fight and its pause panel.</summary>
+    /// <summary>The level map, a level's fight, its pause panel and the skill-slot unlock.</summary>
     public class LevelTests
     {
         static string Profile(string more) => "{\"Setting.NickName\":\"阿狼\",\"Setting.UserRegisterTime\":\"2024-01-01 10:00\"" + more + "}";

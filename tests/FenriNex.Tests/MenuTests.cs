@@ -11,7 +11,7 @@ using static FenriNex.Tests.Game;
 
 namespace FenriNex.Tests
 {
-    /// <summary>Jobs 1 to 6: the launch, the menu and its forms.</summary>
+    /// <summary>The launch, the menu and its forms.</summary>
     public class MenuTests
     {
         static readonly string Returning = "{\"Setting.NickName\":\"阿狼\",\"Setting.UserRegisterTime\":\"" + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm") + "\"}";

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace FenriNex.Tests
 {
-    /// <summary>Jobs 16 to 19: the game API, ads, analytics and the privacy guide.</summary>
+    /// <summary>The game API, ads, analytics and the privacy guide.</summary>
     public class ServiceTests
     {
         const string Returning = "{\"Setting.NickName\":\"阿狼\",\"Setting.UserRegisterTime\":\"2024-01-01 10:00\"}";

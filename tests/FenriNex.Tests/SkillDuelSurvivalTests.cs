@@ -8,7 +8,7 @@ using static FenriNex.Tests.Game;
 
 namespace FenriNex.Tests
 {
-    /// <summary>Jobs 12 to 14: skills, the boss duel and the endless mode.</summary>
+    /// <summary>Skills, the boss duel and the endless mode.</summary>
     public class SkillDuelSurvivalTests
     {
         const string Returning = "\"Setting.NickName\":\"阿狼\",\"Setting.UserRegisterTime\":\"2024-01-01 10:00\",\"Setting.Storys\":\"1\"";

@@ -7,7 +7,7 @@ using static FenriNex.Tests.Game;
 
 namespace FenriNex.Tests
 {
-    /// <summary>Jobs 10 and 11: weapons, thrown items and buffs, played in levels 2, 3 and 4.</summary>
+    /// <summary>Weapons, thrown items and buffs, played in levels 2, 3 and 4.</summary>
     public class WeaponBuffTests
     {
         static Player Hero => Player.Instance;
