@@ -60,7 +60,7 @@ namespace FenriNex
             string name = splitNames.Length > 1 ? splitNames[1] : null;
 
             var dataTable = dataTableComponent.CreateDataTable(dataRowType, name);
-            dataTable.ReadData(dataTableAssetName, 100, userData);
+            dataTable.ReadData(dataTableAssetName, Constant.AssetPriority.DataTableAsset, userData);
         }
 
         /// <summary>

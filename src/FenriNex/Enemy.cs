@@ -623,7 +623,7 @@ namespace FenriNex
 
             if (this.isEnemy_FlyItem)
             {
-                DOTween.To(() => { return this.anim.skeleton.A; }, (x) => { this.anim.skeleton.A = x; }, 0, timeAttackReady)
+                DOTween.To(() => { return this.anim.skeleton.A; }, (x) => { this.anim.skeleton.A = x; }, 0, 0.3f)
                     .OnComplete(() =>
                     {
                         GameController.Instance.UnspawnEnemy(isRightPos, this);
@@ -655,7 +655,7 @@ namespace FenriNex
                 foreach (var otherEmy in GameController.Instance.enemyList[side])
                 {
                     if (otherEmy != this && otherEmy.stateNow != STATE_DIE)
-                        otherEmy.AddBuff_SetTimeScale(timeAttackReady, timeAttackReady);
+                        otherEmy.AddBuff_SetTimeScale(0.3f, 0.3f);
                 }
             }
 
@@ -687,7 +687,7 @@ namespace FenriNex
             this.PlayAnim("idle", false);
             if (this.IsOnAire)
             {
-                this.transform.DOMoveY(Globe.posY_Floor, timeAttackReady);
+                this.transform.DOMoveY(Globe.posY_Floor, 0.3f);
             }
         }
 

@@ -64,7 +64,7 @@ namespace FenriNex
         public void SelectItem(Transform parentTrans, int headId)
         {
             gouTrans.SetParent(parentTrans);
-            gouTrans.localPosition = new Vector3(54, -44.4f);
+            gouTrans.localPosition = gouPos;
             selectHeadId = headId;
         }
         public void ChangeHead()

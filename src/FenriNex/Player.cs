@@ -276,9 +276,9 @@ namespace FenriNex
                 return;
             }
             var emy = emyAttack as Enemy;
-            // A foe in state 101 is not attacked at all, but the side tap effect above has already
+            // A foe switching sides is not attacked at all, but the side tap effect above has already
             // started.
-            if (emy.stateNow == 101)
+            if (emy.stateNow == Enemy.STATE_SWITCH_SIDE)
             {
                 return;
             }
@@ -612,7 +612,7 @@ namespace FenriNex
                 //
                 if (!IsTest && emy != null && !GameController.Instance.isDanTiao && !isWudi)
                 {
-                    GameCamera.Instance.ShakeStart_Injured(emy.isRightPos, 0.2f, STATE_ATTACK_READY);
+                    GameCamera.Instance.ShakeStart_Injured(emy.isRightPos, 0.2f, 20);
                 }
                 //
                 if (timeActionCd > 0)

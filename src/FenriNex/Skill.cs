@@ -144,7 +144,7 @@ namespace FenriNex
                 var hpLess = Player.Instance.HPMax - Player.Instance.HP;
                 foreach (var eft in EftList)
                 {
-                    if (eft.EftId == 3)//对远程的距离扩大
+                    if (eft.EftId == (int)FightEffectType.AttackDistance)//对远程的距离扩大
                     {
                         // Reach grows with missing HP: EftVal 0.5 with HPMax 10 and HP 6 gives 2.
                         // It only ever raises disAttak_Extend.
@@ -267,7 +267,7 @@ namespace FenriNex
                     else
                     {
                         foreach (var enemy in GameController.Instance.enemyList[i])
-                            if (enemy.stateNow != 40 && !enemy.isEnemy_FlyItem)//隐藏的敌人boss，没必要做这么高效的判断
+                            if (enemy.stateNow != Enemy.STATE_DIE && !enemy.isEnemy_FlyItem)//隐藏的敌人boss，没必要做这么高效的判断
                                 enemyList.Add(enemy);
                     }
             }
@@ -275,7 +275,7 @@ namespace FenriNex
             {
                 // Single hits only the list on the facing side: 1 for right, 0 for left.
                 foreach (var enemy in GameController.Instance.enemyList[isRightAtk ? 1 : 0])
-                    if (enemy.stateNow != 40 && !enemy.isEnemy_FlyItem)//飞行物是无法接受技能Buff效果的
+                    if (enemy.stateNow != Enemy.STATE_DIE && !enemy.isEnemy_FlyItem)//飞行物是无法接受技能Buff效果的
                         enemyList.Add(enemy);
                 //暂定近距离只有半屏有效果
             }

@@ -43,7 +43,7 @@ namespace FenriNex
                 player.weaponEquip.OnClose();
             player.weaponEquip = null;
             player.weaponEquip = this;
-            // Each PickWeapon skill with effect 11 adds its UseCount to this weapon's remaining
+            // Each PickWeapon skill with the AddWeaponUseCount effect adds its UseCount to this weapon's remaining
             // uses.
             if (WeaponCfg.WeaponType == 2 && WeaponCfg.FlyitemId2 > 0)//飞行器武器可以累加飞行器技能的剩余量
             {
@@ -52,7 +52,7 @@ namespace FenriNex
                     foreach (var skill in player.SkillList_Equip["PickWeapon"])
                     {
                         foreach (var eft in skill.EftList)
-                            if (eft.EftId == 11)
+                            if (eft.EftId == (int)FightEffectType.AddWeaponUseCount)
                             {
                                 LeftUseCount += skill.UseCount;
                                 Player.Instance.PlayEffectAnim(skill.SkillCfg.AssetName, true, Player.Instance.transform.position);
