@@ -87,7 +87,7 @@ namespace FenriNex
                         go.name = "lockHead";
                         lockHead = go.transform;
                     }
-                    var txt = lockHead.transform.Find("num").GetComponent<Text>();
+                    var txt = lockHead.Find("num").GetComponent<Text>();
                     //进度条
                     SetPieceText(txt, userAvatar[2]);
                 }

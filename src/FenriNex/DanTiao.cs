@@ -153,7 +153,7 @@ namespace FenriNex
             for (int i = 0; i < cmdList.Count; i++)
             {
                 var trfm = cmdList[i];
-                trfm.transform.Translate(Vector3.down * fallSpeed * Time.deltaTime);
+                trfm.Translate(Vector3.down * fallSpeed * Time.deltaTime);
                 // An icon spawned at y = -295 falls until -612, then counts as missed and lets the
                 // foe strike.
                 if (trfm.localPosition.y <= -612)

@@ -98,8 +98,7 @@ namespace FenriNex
                 this.isOwnFlyItem = true;
             }
 
-            var skeleton = anim.skeleton;
-            skeleton.ScaleX *= isRightPos ? -1 : 1;
+            anim.skeleton.ScaleX *= isRightPos ? -1 : 1;
 
             this.StateToMove();
 
@@ -893,19 +892,18 @@ namespace FenriNex
             var cfg = Utils.RandAttackEffectAnim(dts, false);
             if (cfg == null)
             {
-                UnityGameFramework.Runtime.Log.Warning($"找不到配置的特效");
+                Log.Warning("找不到配置的特效");
                 return;
             }
-            var name = cfg.AssetName;
             if (GameController.Instance.EffectPrefabs != null && GameController.Instance.EffectPrefabs.Count > 0)
             {
                 #region 对象池
                 // Effect ids are 1-based indexes into EffectPrefabs.
-                UnityEngine.Object prefab = GameController.Instance.EffectPrefabs[cfg.Id - 1];
+                GameObject prefab = GameController.Instance.EffectPrefabs[cfg.Id - 1];
                 var poolKeyName = "AttackEffect_" + cfg.AssetName;
                 var obj = GameEntry.MyObjectPool.Spawn(poolKeyName, () =>
                 {
-                    GameObject goTemp = UnityEngine.Object.Instantiate(prefab) as GameObject;
+                    GameObject goTemp = UnityEngine.Object.Instantiate(prefab);
                     // Each pooled effect returns itself to the pool when its animation completes;
                     // the handler is attached only once, when the effect is created.
                     goTemp.GetComponent<SkeletonAnimation>().state.Complete += (trackEntry) =>
@@ -915,7 +913,7 @@ namespace FenriNex
                     return goTemp;
                 });
                 var goAnim = obj.GetComponent<SkeletonAnimation>();
-                goAnim.state.SetAnimation(0, name, false);
+                goAnim.state.SetAnimation(0, cfg.AssetName, false);
                 var bounds = this.GetComponent<Renderer>().bounds;
                 if (isByAttack)
                 {

@@ -77,7 +77,7 @@ namespace FenriNex
 			}
 			// 对战者判断逻辑
 			if (!IsPlayers) {
-				Player player = Player.Instance;;
+				Player player = Player.Instance;
 				// While the player is readying an attack against this projectile, it passes
 				// through without hurting them.
 				if (player.stateNow == Player.STATE_ATTACK_READY &&  player.goAttackReady == this) {
@@ -139,7 +139,7 @@ namespace FenriNex
 			// 换成武器
 			} else if (FlyItemEffect == 2) {
 				if (FlyItemCfg.ToUserWeapon > 0) {
-					WeaponEquip weaponHold = new WeaponEquip (DataTableExtension.GetWeaponCfg (GameEntry.DataTable, FlyItemCfg.ToUserWeapon), 0);
+					WeaponEquip weaponHold = new WeaponEquip (GameEntry.DataTable.GetWeaponCfg (FlyItemCfg.ToUserWeapon), 0);
 					weaponHold.AddToTarget (Player.Instance);
 				}
 				OnClose ();

@@ -86,8 +86,8 @@ namespace FenriNex{
 			// no_h counts half tile widths and picks which of the two tiles leads. no_j is the
 			// index of the nearest tile seam. Example with width 20 and localPosX 25: no_h = 2 and
 			// no_j = 1, so tile 1 goes to 20 and tile 0 goes to 40.
-			int no_h = Mathf.FloorToInt (((localPosX)) / (Globe.GameBg_Width / 2));
-			int no_j = Mathf.FloorToInt (((localPosX) + Globe.GameBg_Width / 2) / Globe.GameBg_Width);
+			int no_h = Mathf.FloorToInt (localPosX / (Globe.GameBg_Width / 2));
+			int no_j = Mathf.FloorToInt ((localPosX + Globe.GameBg_Width / 2) / Globe.GameBg_Width);
 			if (no_h % 2 == 0) {
 				int right_no; 
 				if ( no_h % 4 == 0) {

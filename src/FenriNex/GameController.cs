@@ -267,7 +267,7 @@ namespace FenriNex
 
                     Utils.DelayAction_ByTweenerGlobe(0.5f, ()=>
                     {//启动下一关按钮
-                        GameEntry.UI.OpenUIForm((int)UIFormId.GameWinForm, new GameWinForm.data_GameWinForm()
+                        GameEntry.UI.OpenUIForm(UIFormId.GameWinForm, new GameWinForm.data_GameWinForm()
                         {
                             starAppend = starAppend,
                             starGet = starGet
@@ -278,7 +278,7 @@ namespace FenriNex
                 {
                     NetHandle.SaveGameResult("SaveGameResult", GameLogId, 0);//闯关失败(0)
                     //重来，继续战斗，放弃，返回按钮
-                    GameEntry.UI.OpenUIForm((int)UIFormId.GameLoseForm);
+                    GameEntry.UI.OpenUIForm(UIFormId.GameLoseForm);
 
                     SaveLocalGameData(false);
                 }
@@ -677,7 +677,7 @@ namespace FenriNex
                     {
                         awardST = resJson["ModelObject"]["AwardStar"].ToInt();
                     }
-                    GameEntry.UI.OpenUIForm((int)UIFormId.SurivalResultForm, string.Format("{0},{1}", scoreKill, awardST));
+                    GameEntry.UI.OpenUIForm(UIFormId.SurivalResultForm, string.Format("{0},{1}", scoreKill, awardST));
                 }
             }
 
@@ -699,7 +699,7 @@ namespace FenriNex
                 // The endless result screen also opens when the request fails, with zero stars, so
                 // the player always gets a result.
                 if (!IsModeLevel)//无尽模式
-                    GameEntry.UI.OpenUIForm((int)UIFormId.SurivalResultForm, string.Format("{0},0", scoreKill));
+                    GameEntry.UI.OpenUIForm(UIFormId.SurivalResultForm, string.Format("{0},0", scoreKill));
             }
         }
 

@@ -101,7 +101,7 @@ namespace FenriNex
 
             // Looked up by name, so the pause panel child must stay named "PauseWin" or every
             // pause call fails.
-            transPause = this.transform.Find("PauseWin").transform;
+            transPause = this.transform.Find("PauseWin");
             warnAnim.gameObject.SetActive(false);
 
             SkillNameAnim.gameObject.SetActive(false);

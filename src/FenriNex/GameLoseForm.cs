@@ -24,7 +24,7 @@ namespace FenriNex
         /// </summary>
         private void Awake()
         {
-            var s = DOTween.Sequence()
+            DOTween.Sequence()
                 .Append(btnFuhuo.DOScale(1.2f, 1f).SetEase(Ease.Linear))
                 .SetLoops(-1,LoopType.Yoyo).SetTarget(btnFuhuo);
         }
@@ -35,11 +35,9 @@ namespace FenriNex
 
             SetAutoLogPage(PageId.GameResult);
 
-            Transform trans = this.transform;
-
             btnFuhuo.GetComponent<Image>().color = Color.white;
 
-            var descText = Utils.FindChild_ByLoop<Text>(trans, "starDesc");
+            var descText = Utils.FindChild_ByLoop<Text>(transform, "starDesc");
             descText.text = "关卡评价：0颗星";
             // 下落效果
             float descY = descText.transform.position.y;

@@ -39,7 +39,7 @@ namespace FenriNex
 
         private void Awake()
         {
-            var s = DOTween.Sequence()
+            DOTween.Sequence()
                 .Append(btnAdDouble.DOScale(1.2f, 1f).SetEase(Ease.Linear))
                 .SetLoops(-1, LoopType.Yoyo);
         }

@@ -56,7 +56,7 @@ namespace FenriNex
             if (headTrans != null)
             {
                 gouTrans.gameObject.SetActive(true);
-                gouTrans.SetParent(headTrans.transform);
+                gouTrans.SetParent(headTrans);
                 gouTrans.localPosition = gouPos;
             }
         }

@@ -227,18 +227,11 @@ namespace FenriNex
             {
                 if (SettingUtility.GetStoryNum() < lvId)
                 {
-                    if (storyCfgs == null)
-                    {
-                        return;
-                    }
-
                     // Both portraits are dimmed, then the speaker's portrait (picked by HeadDir)
                     // is restored to full opacity.
                     Npc[0].color = new Color(1f, 1f, 1f, 0.5f);
                     Npc[1].color = new Color(1f, 1f, 1f, 0.5f);
                     storyPanel.SetActive(true);
-                    content.text =(storyCfgs[talkCount].Content).ToString();
-
                     // Config text stores literal backslash-n pairs, and they are turned into real
                     // line breaks here.
                     content.text = storyCfgs[talkCount].Content.Replace("\\n", "\n");
@@ -324,7 +317,7 @@ namespace FenriNex
             jiefangdu = 0;
             for (int i = 0; i < mapTrans[index].childCount; i++)
             {
-                string lvStr = mapTrans[index].transform.GetChild(i).name;
+                string lvStr = mapTrans[index].GetChild(i).name;
                 int lv = Utils.ToInt(lvStr.Substring(lvStr.IndexOf("(") + 1, lvStr.IndexOf(")") - (lvStr.IndexOf("(") + 1)));
                 lvStar += SettingUtility.GetLevelStar(lv);
             }

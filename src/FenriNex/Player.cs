@@ -375,7 +375,6 @@ namespace FenriNex
                 //
                 Utils.DelayAction_ByCo(this, () =>
                 {
-                    var emyInjured = emyAttack;
                     // The base damage is 1. An attack-force buff adds its AddNum, and the weapon
                     // adds AddDamageVal when that value is positive. The buff and the weapon each
                     // spend one use per hit.
@@ -406,7 +405,7 @@ namespace FenriNex
                         }
                         weaponEquip.Use();
                     }
-                    emyInjured.StateToInjured(damageVal);
+                    emyAttack.StateToInjured(damageVal);
                     // The life-steal buff heals 1 HP per landed hit. RecoveryHP caps the heal at
                     // HPMax.
                     if (buffSuck != null)
@@ -869,11 +868,11 @@ namespace FenriNex
                 // Both a foe and a projectile are in reach: on the right side the one with the
                 // smaller x is nearer and wins, and on the left side the one with the larger x
                 // wins. A tie goes to the projectile.
-                return emyAttack.transform.position.x < flyitemAttack.transform.position.x ? emyAttack : (MonoBehaviour)flyitemAttack;
+                return emyAttack.transform.position.x < flyitemAttack.transform.position.x ? emyAttack : flyitemAttack;
             }
             else
             {
-                return emyAttack.transform.position.x > flyitemAttack.transform.position.x ? emyAttack : (MonoBehaviour)flyitemAttack;
+                return emyAttack.transform.position.x > flyitemAttack.transform.position.x ? emyAttack : flyitemAttack;
             }
 
         }
@@ -1111,7 +1110,6 @@ namespace FenriNex
                 if (sk != null)
                 {
                     sk.OnClose();
-                    sk = null;
                 }
                 //-- 添加新的
                 sk = new Skill(skillId, skillInfo.Level);

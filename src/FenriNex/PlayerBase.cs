@@ -214,9 +214,9 @@ namespace FenriNex
         public void ShowHeadItem(Transform nodeTransform, float keepTime, Action action_Complete)
         {
             // Always parents to the hero, not to this object, and places the node at head height.
-            nodeTransform.transform.SetParent(Player.Instance.transform);
-            nodeTransform.transform.localPosition = new Vector3(0, Globe.PlayerHeadSizeH);
-            Utils.DelayAction_ByTweener(nodeTransform.transform, keepTime, delegate ()
+            nodeTransform.SetParent(Player.Instance.transform);
+            nodeTransform.localPosition = new Vector3(0, Globe.PlayerHeadSizeH);
+            Utils.DelayAction_ByTweener(nodeTransform, keepTime, delegate ()
             {
                 action_Complete();
             });

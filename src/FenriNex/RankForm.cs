@@ -66,7 +66,6 @@ namespace FenriNex
             btn1Text.text = "";
             for (int i = 0; i < 2; i++)
             {
-                doneNumArr[i] = 0;
                 ScrollContent[i].ClearChild();
             }
         }

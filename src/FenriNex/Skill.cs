@@ -168,7 +168,6 @@ namespace FenriNex
             foreach (var eftList in EftList)
             {
                 var eft = (FightEffectType)eftList.EftId;
-                var eftVal = eftList.EftVal;
                 if (eft == FightEffectType.AttackDistance && eftList.EftVal > Player.Instance.disAttak_Extend)
                 {
                     Player.Instance.disAttak_Extend = eftList.EftVal;

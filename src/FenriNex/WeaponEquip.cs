@@ -41,7 +41,6 @@ namespace FenriNex
             // The previous weapon's OnClose runs first, so its reach does not outlast it.
             if (player.weaponEquip != null)
                 player.weaponEquip.OnClose();
-            player.weaponEquip = null;
             player.weaponEquip = this;
             // Each PickWeapon skill with the AddWeaponUseCount effect adds its UseCount to this weapon's remaining
             // uses.
