@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace FenriNex
 {
-    /// <summary>弹跳</summary>
+    /// <summary>单挑</summary>
     public class DanTiao : MonoBehaviour
     {
         public static DanTiao Instance { get; private set; }

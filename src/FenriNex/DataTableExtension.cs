@@ -145,7 +145,7 @@ namespace FenriNex
             return new Vector4(float.Parse(splitValues[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(splitValues[3], System.Globalization.CultureInfo.InvariantCulture));
         }
 
-        #region ????
+        #region 配置查询
 
         public static DRBattleLevel GetBattleLevelCfg(this DataTableComponent dataTableComponent, int level, int round)
         {

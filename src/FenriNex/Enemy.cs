@@ -79,7 +79,7 @@ namespace FenriNex
             // The side is fixed at spawn from the player's position and changes only through a
             // side switch.
             this.isRightPos = this.playerTransform.position.x < this.transform.position.x;
-            var isRightPos_ = this.isRightPos ? 1 : 0;
+            var sideIndex = this.isRightPos ? 1 : 0;
 
             if (enemyCfg.FallBuff > 0)
             {
@@ -114,12 +114,12 @@ namespace FenriNex
             {
                 for (int i = 0; i < this.HP; i++)
                 {
-                    var hpWho = isRightPos_;
+                    var hpWho = sideIndex;
                     // Switch-side enemies alternate block colors so that each hit reveals which
                     // side the enemy is heading for.
                     if (enemyCfg.IsSwitchSide && i % 2 == 1)
                     {
-                        hpWho = 1 - isRightPos_;
+                        hpWho = 1 - sideIndex;
                     }
                     var hpObj = GameEntry.MyObjectPool.Spawn($"hp_{hpWho}",
                         () =>
@@ -744,27 +744,27 @@ namespace FenriNex
                     var toEnemyForwardEmy = GameController.Instance.GetForwardEnemy_ByEnemy(toEnemy, toEnemy.isRightPos);
                     if (toEnemyForwardEmy == null)
                     {
-                        var thisOapacity = this.sizeX / 2 + Player.Instance.sizeX / 2 + 0.02f;
-                        var otherOapacity = this.sizeX / 2 + toEnemy.sizeX / 2 + 0.02f;
+                        var thisClearance = this.sizeX / 2 + Player.Instance.sizeX / 2 + 0.02f;
+                        var otherClearance = this.sizeX / 2 + toEnemy.sizeX / 2 + 0.02f;
                         // There is room between the player and the front enemy only if the gap
                         // fits both the new enemy's clearance and the other enemy's.
-                        if (Mathf.Abs(toEnemy.transform.position.x - this.playerTransform.position.x) > thisOapacity + otherOapacity)
+                        if (Mathf.Abs(toEnemy.transform.position.x - this.playerTransform.position.x) > thisClearance + otherClearance)
                         {
                             isSort = true;
                             listIndex = 0;
-                            posX = this.playerTransform.position.x + (isRightPos ? -1 : 1) * thisOapacity;
+                            posX = this.playerTransform.position.x + (isRightPos ? -1 : 1) * thisClearance;
                             break;
                         }
                     }
                     else
                     {
-                        var thisOapacity = this.sizeX / 2 + toEnemyForwardEmy.sizeX / 2 + 0.02f;
-                        var otherOapacity = this.sizeX / 2 + toEnemy.sizeX / 2 + 0.02f;
-                        if (Mathf.Abs(toEnemy.transform.position.x - toEnemyForwardEmy.transform.position.x) > thisOapacity + otherOapacity)
+                        var thisClearance = this.sizeX / 2 + toEnemyForwardEmy.sizeX / 2 + 0.02f;
+                        var otherClearance = this.sizeX / 2 + toEnemy.sizeX / 2 + 0.02f;
+                        if (Mathf.Abs(toEnemy.transform.position.x - toEnemyForwardEmy.transform.position.x) > thisClearance + otherClearance)
                         {
                             isSort = true;
                             listIndex = i;
-                            posX = toEnemyForwardEmy.transform.position.x + (isRightPos ? -1 : 1) * thisOapacity;
+                            posX = toEnemyForwardEmy.transform.position.x + (isRightPos ? -1 : 1) * thisClearance;
                             break;
                         }
                     }
@@ -775,8 +775,8 @@ namespace FenriNex
                     listIndex = toCount;
                     var toEnemy = GameController.Instance.enemyList[to][toCount - 1];
                     isSort = true;
-                    var thisOapacity = this.sizeX / 2 + toEnemy.sizeX / 2 + 0.02f;
-                    posX = toEnemy.transform.position.x + (isRightPos ? -1 : 1) * thisOapacity;
+                    var thisClearance = this.sizeX / 2 + toEnemy.sizeX / 2 + 0.02f;
+                    posX = toEnemy.transform.position.x + (isRightPos ? -1 : 1) * thisClearance;
                 }
             }
 

@@ -877,7 +877,7 @@ namespace FenriNex
 
         }
         /// <summary>
-        /// 尾迹种出现
+        /// 未击中出现
         /// </summary>
         /// <param name="isRightAtk"></param>
         private void WeiJiZhong_Show(bool isRightAtk)
@@ -898,7 +898,7 @@ namespace FenriNex
             GameForm.Instance.TipsShow("攻击距离不足", 1.8f);
         }
         /// <summary>
-        /// 尾迹种隐藏
+        /// 未击中隐藏
         /// </summary>
         private void WeiJiZhong_Clear()
         {
@@ -1163,7 +1163,7 @@ namespace FenriNex
         /// <returns></returns>
         Skill SelectUseSkill(string skillCondition)
         {
-            //-- 弹跳时，不触发技能
+            //-- 单挑时，不触发技能
             if (GameController.Instance.isDanTiao)
             {
                 return null;

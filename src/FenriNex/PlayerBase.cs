@@ -158,10 +158,10 @@ namespace FenriNex
                     dtAni.GetDataRows(a => a.AssetName == useAssetName && a.AnimType == animType && a.Weapon == Player.Instance.weaponEquip.WeaponCfg.Id, aniList);
                 else
                     dtAni.GetDataRows(a => a.AssetName == useAssetName && a.AnimType == animType && a.Weapon == 0, aniList);//无武器的配置
-                var anim = Utils.RandPlayerAnim(aniList);
+                var animCfg = Utils.RandPlayerAnim(aniList);
                 // With no matching row, ani_idle3 loops instead, and completeAction and sound are
                 // skipped.
-                if (anim == null)
+                if (animCfg == null)
                 {
                     UnityGameFramework.Runtime.Log.Warning("找不到配置的动作" + animType);
                     PlayAnim_SetOrAdd("ani_idle3", isByAdd, true);
@@ -175,18 +175,18 @@ namespace FenriNex
                         // previous attack, so the same attack never plays twice in a row.
                         if (aniList.Count > 1 && lastestAttackId > 0)
                         {
-                            while (lastestAttackId == anim.AnimNO)
-                                anim = Utils.RandPlayerAnim(aniList);
+                            while (lastestAttackId == animCfg.AnimNO)
+                                animCfg = Utils.RandPlayerAnim(aniList);
                         }
                     }
                     // Recorded for enemies too, although only the player uses it for the reroll.
-                    lastestAttackId = anim.AnimNO;
+                    lastestAttackId = animCfg.AnimNO;
                 }
                 bool isloop = animType == "idle" || animType == "ani_go1";
                 // AnimNO 0 gives "ani_atk", and AnimNO 2 gives "ani_atk2".
-                var animName = "ani_" + animType + (anim.AnimNO == 0 ? "" : anim.AnimNO.ToString());
+                var animName = "ani_" + animType + (animCfg.AnimNO == 0 ? "" : animCfg.AnimNO.ToString());
                 entry = PlayAnim_SetOrAdd(animName, isByAdd, isloop);
-                playSoundId = anim.PlaySound;
+                playSoundId = animCfg.PlaySound;
             }
             if (completeAction != null)
             {

@@ -210,15 +210,15 @@ namespace FenriNex
                     int headId = SettingUtility.GetHeadId();
                     ResourceUtility.SetImage_Async(myRankHead, AssetUtility.GetHeadAsset(headId), null);
                 }
-                int MyRank = Utils.ToInt(res["ModelObject"]["MyRank"]["Rank"]);
+                int myRank = Utils.ToInt(res["ModelObject"]["MyRank"]["Rank"]);
                 // A rank of 0 means the player is unranked and is shown as "-".
-                if (MyRank == 0)
+                if (myRank == 0)
                 {
                     myRankNum[rankType].text = "-";
                 }
                 else
                 {
-                    myRankNum[rankType].text = MyRank.ToString();
+                    myRankNum[rankType].text = myRank.ToString();
                 }
                 myRankScore[rankType].text = res["ModelObject"]["MyRank"]["Score"].ToString();
             }

@@ -129,7 +129,7 @@ namespace FenriNex
                 NetHandle.ChangeUseInfo(null, value, null, null);
             }
         }
-        public static void SetUserStart(int userStar, bool saveToServer = true)
+        public static void SetUserStar(int userStar, bool saveToServer = true)
         {
             GameEntry.Setting.SetInt("Setting.UserStar", userStar);
             GameEntry.Setting.Save();

@@ -286,13 +286,13 @@ namespace FenriNex
         {
             Utils.DelayAction_ByTweenerGlobe(SkillCfg.PlayingPauseTime, delegate ()
             {
-                var BuffEffectAnimCfg = SkillCfg.AssetName + "_buff";
+                var buffEftType = SkillCfg.AssetName + "_buff";
                 // Shield buffs are never bound to the skill config.
                 if (!(buff is BuffShield))
                     buff.Bind_SkillCfg = SkillCfg;
                 // The "_buff" effect is bound only when a config with that name exists.
-                if (GameEntry.DataTable.GetAttackEffectAnimCfg(BuffEffectAnimCfg) != null)
-                    buff.Bind_AttackEffectAnim_EftType = BuffEffectAnimCfg;
+                if (GameEntry.DataTable.GetAttackEffectAnimCfg(buffEftType) != null)
+                    buff.Bind_AttackEffectAnim_EftType = buffEftType;
                 Player.Instance.AddAndStartBuff(buff);
             });
         }
