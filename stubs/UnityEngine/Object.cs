@@ -41,7 +41,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
-        public static Object Instantiate(Object original) => Clone(original, null);
 
         static Object Clone(Object original, Transform parent)
         {
